@@ -350,9 +350,9 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
         {
             bool bRet;
 
-            bRet = ((imgrInfo.Interface == eInterfaceType.Serial)  && ((int)(m_portFilters & SelectCommPortDialog.PortFilters.SerialPorts) > 0)) ||
-                   ((imgrInfo.Interface == eInterfaceType.USB)    && ((int)(m_portFilters & SelectCommPortDialog.PortFilters.USBPorts) > 0)) ||
-                   ((( imgrInfo.Interface == eInterfaceType.Hid) || ( imgrInfo.Interface == eInterfaceType.HidKB) ) && ((int)(m_portFilters & SelectCommPortDialog.PortFilters.HidPorts) > 0));
+            bRet = ((imgrInfo.Interface == eInterfaceType.SERIAL_PORT)  && ((int)(m_portFilters & SelectCommPortDialog.PortFilters.SerialPorts) > 0)) ||
+                   ((imgrInfo.Interface == eInterfaceType.USB_PORT)    && ((int)(m_portFilters & SelectCommPortDialog.PortFilters.USBPorts) > 0)) ||
+                   ((( imgrInfo.Interface == eInterfaceType.HID_PORT) || ( imgrInfo.Interface == eInterfaceType.HID_KB_PORT) ) && ((int)(m_portFilters & SelectCommPortDialog.PortFilters.HidPorts) > 0));
 
             return bRet;
         }

@@ -45,8 +45,8 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
         /// sent, even when m_bVkMode is set.
         /// </summary>
         private IntPtr m_pVkDest = IntPtr.Zero;
-        private TriggerKeys nTriggerKey = TriggerKeys.NONE;
-        private TriggerKeys nHotKey = TriggerKeys.NONE;
+        private TriggerKeys nTriggerKey = TriggerKeys.TK_NONE;
+        private TriggerKeys nHotKey = TriggerKeys.TK_NONE;
         private HotKeyModifiers hotKeyMods = HotKeyModifiers.ModNone;
         private VirtualKeyTerms m_nVkTerm = VirtualKeyTerms.NONE;
         private bool bImagerConnected;
@@ -264,11 +264,11 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
         /// </summary>
         public void CaptureBarcode()
         {
-            ImagerResult result = ImagerResult.SUCCESS;
+            ImagerResult result = ImagerResult.RESULT_SUCCESS;
             // Throws SCAN_IN_ACTION rather than waiting when a trigger, hotkey or NoWait capture
             // is still pending.
             if (bScanActive)
-                throw new ImagerException(ImagerResult.SCAN_IN_ACTION);
+                throw new ImagerException(ImagerResult.RESULT_ERR_SCAN_IN_ACTION);
             try
             {
                 bScanActive = true;
@@ -280,14 +280,14 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 // Cleared before rethrowing, so a failed capture does not block later ones.
                 bScanActive = false;
                 result = ie2.ResultCode;
-                if (result != ImagerResult.NO_DECODE)
+                if (result != ImagerResult.RESULT_ERR_NO_DECODE)
                     throw (ie2);
             }
 
             DisplayBarcodeResult(result,ScanMode.SM_STANDARD_SCAN);
 
             if (DataEvent != null)
-                DataEvent(this, new DataEvent(result, EventType.BARCODE));
+                DataEvent(this, new DataEvent(result, EventType.ET_BARCODE));
 
             if (m_bVkMode && (m_pVkDest != IntPtr.Zero))
                 SendScanResultMessage(result);
@@ -300,7 +300,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
         public void CaptureBarcodeNoWait()
         {
             if (bScanActive)
-                throw new ImagerException(ImagerResult.SCAN_IN_ACTION);
+                throw new ImagerException(ImagerResult.RESULT_ERR_SCAN_IN_ACTION);
             bScanActive = true;
             imager.CaptureBarcodeNoWait(nScanTimeout);
         }
@@ -311,9 +311,9 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
         /// </summary>
         public void CaptureIntelligentImage()
         {
-            ImagerResult result = ImagerResult.SUCCESS;
+            ImagerResult result = ImagerResult.RESULT_SUCCESS;
             if (bScanActive)
-                throw new ImagerException(ImagerResult.SCAN_IN_ACTION);
+                throw new ImagerException(ImagerResult.RESULT_ERR_SCAN_IN_ACTION);
             try
             {
                 bScanActive = true;
@@ -328,8 +328,8 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 // code is rethrown.
                 switch (result)
                 {
-                    case ImagerResult.NO_DECODE:
-                    case ImagerResult.INTELLIGENT_SCAN_FAILED:
+                    case ImagerResult.RESULT_ERR_NO_DECODE:
+                    case ImagerResult.RESULT_ERR_INTELLIGENT_SCAN_FAILED:
                         break;
                     default:
                     {
@@ -340,13 +340,13 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
             DisplayBarcodeResult(result,ScanMode.SM_INTELLIGENT_IMAGING);
 
             if (DataEvent != null)
-                DataEvent(this, new DataEvent(result, EventType.INTELLIGENT_IMAGE_BARCODE));
+                DataEvent(this, new DataEvent(result, EventType.ET_IQ_BARCODE));
 
             if (m_bVkMode && (m_pVkDest != IntPtr.Zero))
                 SendScanResultMessage(result);
             
             if (DataEvent != null)
-                DataEvent(this, new DataEvent(result, EventType.INTELLIGENT_IMAGE));
+                DataEvent(this, new DataEvent(result, EventType.ET_IQ_IMAGE));
         }
 
         /// <summary>
@@ -356,7 +356,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
         public void CaptureIntelligentImageNoWait()
         {
             if (bScanActive)
-                throw new ImagerException(ImagerResult.SCAN_IN_ACTION);
+                throw new ImagerException(ImagerResult.RESULT_ERR_SCAN_IN_ACTION);
             bScanActive = true;
             imager.CaptureIntelligentImageNoWait(iqImageSettings,nScanTimeout);
         }
@@ -465,7 +465,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
             }
             catch (Exception ex)
             {
-                throw new ImagerException(ImagerResult.WIN32_FUNCTION_FAILED, ex.Message);
+                throw new ImagerException(ImagerResult.RESULT_ERR_WIN32_FUNCTION_FAILED, ex.Message);
             }
         }
 
@@ -482,10 +482,10 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 barcode.codeID = AimChar.NONE;
                 barcode.length = 0;
 
-                if ((barcodeEvent.nResult == ImagerResult.SUCCESS) ||
-                    (barcodeEvent.nResult == ImagerResult.NO_DECODE))
+                if ((barcodeEvent.nResult == ImagerResult.RESULT_SUCCESS) ||
+                    (barcodeEvent.nResult == ImagerResult.RESULT_ERR_NO_DECODE))
                 {
-                    if (barcodeEvent.nResult == ImagerResult.SUCCESS)
+                    if (barcodeEvent.nResult == ImagerResult.RESULT_SUCCESS)
                     {
                         barcode.rawMessage = barcodeEvent.BarcodeData.rawMessage;
                         barcode.symLetter = barcodeEvent.BarcodeData.symLetter;
@@ -497,7 +497,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 DisplayBarcodeResult(barcodeEvent.nResult,ScanMode.SM_STANDARD_SCAN);
 
                 if (this.DataEvent != null)
-                    DataEvent(this, new DataEvent(barcodeEvent.nResult, EventType.BARCODE));
+                    DataEvent(this, new DataEvent(barcodeEvent.nResult, EventType.ET_BARCODE));
 
                 if (m_bVkMode && (m_pVkDest != IntPtr.Zero))
                     SendScanResultMessage(barcodeEvent.nResult);
@@ -517,10 +517,10 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 barcode.codeID = AimChar.NONE;
                 barcode.length = 0;
 
-                if ((barcodeEvent.nResult == ImagerResult.SUCCESS) ||
-                    (barcodeEvent.nResult == ImagerResult.NO_DECODE))
+                if ((barcodeEvent.nResult == ImagerResult.RESULT_SUCCESS) ||
+                    (barcodeEvent.nResult == ImagerResult.RESULT_ERR_NO_DECODE))
                 {
-                    if (barcodeEvent.nResult == ImagerResult.SUCCESS)
+                    if (barcodeEvent.nResult == ImagerResult.RESULT_SUCCESS)
                     {
                         barcode.rawMessage = barcodeEvent.BarcodeData.rawMessage;
                         barcode.symLetter = barcodeEvent.BarcodeData.symLetter;
@@ -532,7 +532,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 DisplayBarcodeResult(barcodeEvent.nResult,ScanMode.SM_INTELLIGENT_IMAGING);
 
                 if (DataEvent != null)
-                    DataEvent(this, new DataEvent(barcodeEvent.nResult, EventType.INTELLIGENT_IMAGE_BARCODE));
+                    DataEvent(this, new DataEvent(barcodeEvent.nResult, EventType.ET_IQ_BARCODE));
 
                 if (m_bVkMode && (m_pVkDest != IntPtr.Zero))
                     SendScanResultMessage(barcodeEvent.nResult);
@@ -540,7 +540,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
            // On SUCCESS the image event is still to come, so the guard stays set until
            // ReceivedAsyncIQImage clears it. On any other result no image follows, so it is
            // cleared here.
-           if (!(barcodeEvent.nResult == ImagerResult.SUCCESS))
+           if (!(barcodeEvent.nResult == ImagerResult.RESULT_SUCCESS))
                 bScanActive = false;
         }
 
@@ -550,7 +550,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
             if (bControlActive)
             {
                 bool success = false;
-                if (imageEvent.nResult == ImagerResult.SUCCESS)
+                if (imageEvent.nResult == ImagerResult.RESULT_SUCCESS)
                 {
                     // The stored image is replaced only on success. After a failure, IQImageData
                     // and IQImage still return the previous image.
@@ -558,7 +558,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                     success = true;
                 }
                 if (DataEvent != null)
-                    DataEvent(this, new DataEvent(imageEvent.nResult, EventType.INTELLIGENT_IMAGE));
+                    DataEvent(this, new DataEvent(imageEvent.nResult, EventType.ET_IQ_IMAGE));
 
                 if (bAutoSounds)
                     PlaySounds(success);
@@ -576,7 +576,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 DisplayTextMessage();
 
                 if (DataEvent != null)
-                    DataEvent(this, new DataEvent(ImagerResult.SUCCESS, EventType.TEXT));
+                    DataEvent(this, new DataEvent(ImagerResult.RESULT_SUCCESS, EventType.ET_TEXT_MSG));
 
                 if (bAutoSounds)
                     PlaySounds(true);
@@ -628,7 +628,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                     IntPtr wPm = msg.WParam;
                     // WParam of WM_KEYDOWN is the virtual key code, which is compared against the
                     // TriggerKeys value.
-                    if (nTriggerKey != TriggerKeys.NONE && wPm.ToInt32() == (int)nTriggerKey)
+                    if (nTriggerKey != TriggerKeys.TK_NONE && wPm.ToInt32() == (int)nTriggerKey)
                     {
                         if (!keyDown)
                         {
@@ -654,8 +654,8 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                     int wPm = msg.WParam.ToInt32();
                     // Release of either the trigger key or the local hotkey ends the capture early
                     // by cancelling the pending I/O. The key-up is swallowed as well.
-                    if ((wPm == (int)nTriggerKey && nTriggerKey != TriggerKeys.NONE)
-                        || (wPm == (int)nHotKey && nHotKey != TriggerKeys.NONE))
+                    if ((wPm == (int)nTriggerKey && nTriggerKey != TriggerKeys.TK_NONE)
+                        || (wPm == (int)nHotKey && nHotKey != TriggerKeys.TK_NONE))
                     {
                         // CancelIO runs only if this control started the capture, so releasing a
                         // key pressed elsewhere does not abort an unrelated scan.
@@ -682,9 +682,9 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
             if ((m_pVkDest == IntPtr.Zero) || (m_bVkMode == false))
                 return;
 
-            if (nResult == ImagerResult.SUCCESS)
+            if (nResult == ImagerResult.RESULT_SUCCESS)
                 strResults = barcode.message;
-            else if (nResult == ImagerResult.NO_DECODE)
+            else if (nResult == ImagerResult.RESULT_ERR_NO_DECODE)
             {
                 if (bDisplayNoDecode)
                     strResults = "No Decode";
@@ -719,7 +719,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
         /// </summary>
         private void DisplayBarcodeResult(ImagerResult nResult, ScanMode scanMode)
         {
-            if (nResult == ImagerResult.SUCCESS)
+            if (nResult == ImagerResult.RESULT_SUCCESS)
             {
                 if (bDisplayText)
                 {
@@ -775,7 +775,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 if (bAutoSounds)
                     this.PlaySounds(true);
             }
-            else if (nResult == ImagerResult.NO_DECODE)
+            else if (nResult == ImagerResult.RESULT_ERR_NO_DECODE)
             {
                 if (bDisplayText)
                 {
@@ -1018,7 +1018,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                     nHotKey = value;
 
                     // NONE is never registered, so setting NONE only releases the current key.
-                    if((nHotKey != TriggerKeys.NONE) && !bRunningInTheDesigner)
+                    if((nHotKey != TriggerKeys.TK_NONE) && !bRunningInTheDesigner)
                         bHotKeyRegistered = imager.RegisterLocalHotKey(this.nHotKey, hotKeyMods, new ImagerSdk.HotKeyEventHandler(this.OnLocalHotKey));
                 }
             }
@@ -1037,10 +1037,10 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 if(this.hotKeyMods != value)
                 {
                     hotKeyMods = value;
-                    if (nHotKey != TriggerKeys.NONE)
+                    if (nHotKey != TriggerKeys.TK_NONE)
                     {
                         TriggerKeys temp = nHotKey;
-                        LocalHotKey = TriggerKeys.NONE;
+                        LocalHotKey = TriggerKeys.TK_NONE;
                         LocalHotKey = temp;
                     }
                 }
@@ -1140,7 +1140,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 // Inclusive range in milliseconds. 0 and 30000 are accepted, and out-of-range
                 // values throw without changing the current timeout.
                 if((value < 0)||(value > 30000))
-                    throw new ImagerException(ImagerResult.INVALID_PARAMETER,"ScanTimeout must be between 0 and 30000");
+                    throw new ImagerException(ImagerResult.RESULT_ERR_PARAMETER,"ScanTimeout must be between 0 and 30000");
                 this.nScanTimeout = value;
             }
         }
@@ -1180,7 +1180,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
 				// Setting the property to NONE runs the normal unregister path, so the hotkey is
 				// released with the same rules as a runtime change.
 				if(bHotKeyRegistered)
-					this.LocalHotKey = TriggerKeys.NONE;
+					this.LocalHotKey = TriggerKeys.TK_NONE;
             
 				// Unsubscribes before the imager is disposed, so late events are not delivered to
 				// a disposed control.

@@ -39,7 +39,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 		private bool bAutoScan = true;
 		#endregion
 		#region Hot Key Related Properties
-		private TriggerKeys nTriggerKey = TriggerKeys.kF9;
+		private TriggerKeys nTriggerKey = TriggerKeys.TK_F9;
 		#endregion
 		#region Auto Sounds Properties
 		private bool bAutoSounds = true;
@@ -89,8 +89,8 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 		private bool bHotKeyTrigger = false;
 		private bool bHotKeyRegistered = false;
 		private bool bImagerConnected = false;
-		TriggerKeys nHotKey = TriggerKeys.kNONE;
-        HotKeyModifiers hotKeyMods = HotKeyModifiers.kNONE;
+		TriggerKeys nHotKey = TriggerKeys.TK_NONE;
+        HotKeyModifiers hotKeyMods = HotKeyModifiers.ModNone;
         private bool bMouseDown = false;
 		private bool bSkipRedrawVScroll = false;
 		private bool bSkipRedrawHScroll = false;
@@ -213,7 +213,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 			{
 				bKeyDown = false;
 			}
-			if (imageEvent.nResult != ImagerResult.kSUCCESS)
+			if (imageEvent.nResult != ImagerResult.RESULT_SUCCESS)
 			{
 				bValidImage = false;
 			}
@@ -226,7 +226,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 			bScanInProcess = false;
 			if (DataEvent != null)
 			{
-				DataEvent(this, new DataEvent(imageEvent.nResult, EventType.kIMAGE));
+				DataEvent(this, new DataEvent(imageEvent.nResult, EventType.ET_IMAGE));
 			}
 			// No sound is played for preview images. A failed result plays the error sound.
 			if (bAutoSounds && !bPreviewImage)
@@ -247,7 +247,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 			{
 				// Text messages always report a result of 0. The text itself is read through
 				// TextMsgData.
-				DataEvent(this, new DataEvent(0, EventType.kTEXT_MESSAGE));
+				DataEvent(this, new DataEvent(0, EventType.ET_TEXT_MSG));
 			}
 		}
 		[Browsable(false)]
@@ -733,7 +733,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 				// unfocused case.
 				if (msg.Msg == 0x100) // WM_KEYDOWN
 				{
-					if (TriggerKey != TriggerKeys.kNONE)
+					if (TriggerKey != TriggerKeys.TK_NONE)
 					{
 						if (msg.WParam.ToInt32() == (int)nTriggerKey)
 						{
@@ -749,7 +749,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 								}
 								catch (ImagerException exc)
 								{
-									if (exc.ResultCode == ImagerResult.kNOT_INITIALIZED)
+									if (exc.ResultCode == ImagerResult.RESULT_ERR_NOT_INITIALIZED)
 									{
 										// Returning false lets the key continue through normal
 										// processing when the imager is not initialized.
@@ -768,8 +768,8 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 					int wParam = msg.WParam.ToInt32();
 					// Key-up of either the trigger key or the hotkey re-arms capture. The key-up
 					// is consumed.
-					if ((wParam == (int)nTriggerKey && TriggerKey != TriggerKeys.kNONE) ||
-						(wParam == (int)nHotKey && nHotKey != TriggerKeys.kNONE))
+					if ((wParam == (int)nTriggerKey && TriggerKey != TriggerKeys.TK_NONE) ||
+						(wParam == (int)nHotKey && nHotKey != TriggerKeys.TK_NONE))
 					{
 						bKeyDown = false;
 						bHotKeyTrigger = false;
@@ -919,7 +919,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 					nHotKey = value;
 					// kNONE means no hotkey: the old key is released and nothing new is
 					// registered.
-					if (this.nHotKey != TriggerKeys.kNONE && !bRunningInTheDesigner)
+					if (this.nHotKey != TriggerKeys.TK_NONE && !bRunningInTheDesigner)
 					{
 						this.bHotKeyRegistered =
 							imager.RegisterLocalHotKey(this.nHotKey, this.hotKeyMods,
@@ -942,12 +942,12 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 				if (this.hotKeyMods != value)
 				{
 					this.hotKeyMods = value;
-					if (this.nHotKey != TriggerKeys.kNONE)
+					if (this.nHotKey != TriggerKeys.TK_NONE)
 					{
 						// Modifiers only take effect on registration, so the key is cleared
 						// (unregistering it) and set again with the new modifiers.
 						TriggerKeys tempKey = nHotKey;
-						this.LocalHotKey = TriggerKeys.kNONE;
+						this.LocalHotKey = TriggerKeys.TK_NONE;
 						this.LocalHotKey = tempKey;
 					}
 				}
@@ -2025,7 +2025,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 			{
 				// Any non-imager exception is wrapped, so callers only need to catch
 				// ImagerException.
-				throw new ImagerException(ImagerResult.kUNKNOWN_ERROR, exc.Message);
+				throw new ImagerException(ImagerResult.RESULT_ERR_UNKNOWN_ERROR, exc.Message);
 			}
 		}
 		#endregion
@@ -2056,7 +2056,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
                     this.Disconnect();
                 }
                 // Releases the local hotkey so another control or process can register it.
-                if (this.bHotKeyRegistered && this.nHotKey != TriggerKeys.kNONE)
+                if (this.bHotKeyRegistered && this.nHotKey != TriggerKeys.TK_NONE)
                 {
                     this.imager.UnRegisterLocalHotKey(this.nHotKey);
                     this.bHotKeyRegistered = false;

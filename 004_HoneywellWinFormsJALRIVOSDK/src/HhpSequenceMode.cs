@@ -213,10 +213,14 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         /// </remarks>
         public void SetSequenceBarcode(SequenceBarcode seqBarcode, int nIndex)
         {
-            // An index equal to the count fills the next free slot, but the count is not raised,
-            // so that entry is not counted.
+            // An index equal to the count fills the next free slot and raises the count, as
+            // AddSequenceBarcode does.
             if (nIndex >= 0 && nIndex <= m_seqModeStruct.m_nNumBarcodes && nIndex < MAX_NUM_SEQUENCE_BARCODES)
+            {
                 CopySequenceBarcodeStruct(ref m_seqModeStruct.m_seqBarcodes[nIndex], ref seqBarcode.seqCode);
+                if (nIndex == m_seqModeStruct.m_nNumBarcodes)
+                    m_seqModeStruct.m_nNumBarcodes++;
+            }
             else
                 throw new ImagerException(ImagerResult.RESULT_ERR_PARAMETER, "nIndex Out Of Range.");
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Honeywell.WinForms.JALRIVO.LowLevel;
 
 namespace Honeywell.WinForms.JALRIVO.SDK
 {

@@ -1,3 +1,5 @@
+using System;
+
 namespace Honeywell.WinForms.JALRIVO.SDK
 {
     public class StringUtils
@@ -31,6 +33,19 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         {
             System.Text.Encoding encUnicode = System.Text.Encoding.UTF8;
             return encUnicode.GetBytes(strTmp.ToCharArray());
+        }
+
+        /// <summary>
+        /// Copies into a fixed-size array that is marshalled to the native side, so the array is
+        /// kept (never replaced) and the bytes after the text are cleared. Text that does not fit
+        /// is cut.
+        /// </summary>
+        internal static void StringToFixedArray(string strTmp, byte[] uchDest)
+        {
+            byte[] uchSrc = StringToByteArray(strTmp);
+
+            Array.Clear(uchDest, 0, uchDest.Length);
+            Array.Copy(uchSrc, uchDest, Math.Min(uchSrc.Length, uchDest.Length));
         }
     }
 

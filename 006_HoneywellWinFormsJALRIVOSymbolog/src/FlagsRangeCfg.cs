@@ -34,20 +34,20 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
     {
       // Reads every field of whichever configuration object is active and refreshes the checkbox
       // layout and values. Errors are rethrown to the caller after their code is recorded.
-      nResult = ImagerResult.IMG_RESULT_SUCCESS;
+      nResult = ImagerResult.RESULT_SUCCESS;
       try
       {
         if (m_flagsRange != null)
         {
           m_flagsOnly = null;
           m_flagsRange.mask = SymBitMask.SYM_BITMASK_ALL;
-          m_flagsRange.ReadConfig( SetupType.SETUP_TYPE_FACTORY );
+          m_flagsRange.ReadConfig( SetupType.ST_FACTORY );
         }
         else if (m_flagsOnly != null)
         {
           m_flagsRange = null;
           m_flagsOnly.mask = SymBitMask.SYM_BITMASK_ALL;
-          m_flagsOnly.ReadConfig( SetupType.SETUP_TYPE_FACTORY );
+          m_flagsOnly.ReadConfig( SetupType.ST_FACTORY );
         }
         DisplayCheckLabels();
         DisplayValues();
@@ -99,7 +99,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
         m_flagsOnly = symCfg.SymbolFromId( symId ) as FlagsOnly;
       ImagerResult result = ReadSymbologySettings();
       // Feedback tones play only for the enabled sound sources.
-      PlaySymSound( result == ImagerResult.IMG_RESULT_SUCCESS );
+      PlaySymSound( result == ImagerResult.RESULT_SUCCESS );
       return result;
     } // SetSymbologyId
 
@@ -528,14 +528,14 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
             m_flagsRange.WriteConfig( true );
             // Reads the configuration back after writing, so the form shows what the device holds
             // rather than what was requested.
-            m_flagsRange.ReadConfig( SetupType.SETUP_TYPE_FACTORY );
+            m_flagsRange.ReadConfig( SetupType.ST_FACTORY );
           }
           else
           {
             m_flagsOnly.flags = symPrevFlags;
             m_flagsOnly.mask = maskset;
             m_flagsOnly.WriteConfig( true );
-            m_flagsOnly.ReadConfig( SetupType.SETUP_TYPE_FACTORY );
+            m_flagsOnly.ReadConfig( SetupType.ST_FACTORY );
           }
           ReadSymbologySettings();
           StatusBox.Text = "Apply Settings Successful";

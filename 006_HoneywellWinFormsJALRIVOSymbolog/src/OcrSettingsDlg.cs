@@ -81,19 +81,19 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 			{
 				// Every device call here needs symOCR, which is only supplied through the SymOcr
 				// setter.
-				throw new ImagerException(ImagerResult.IMG_ERR_INVALID_PARAM);
+				throw new ImagerException(ImagerResult.RESULT_ERR_PARAMETER);
 			}
 
 			// A read fetches every field, so the mask set by an earlier apply must be widened
 			// first.
-			symOCR.mask = SymBitMask.SYM_MASK_ALL;
+			symOCR.mask = SymBitMask.SYM_BITMASK_ALL;
 
 			// Reset before the read so a failure from an earlier call does not linger in the
 			// returned result.
-			m_matrixResult = ImagerResult.IMG_ERR_OK;
+			m_matrixResult = ImagerResult.RESULT_SUCCESS;
 			try
 			{
-				symOCR.ReadConfig(SetupType.SETUP_TYPE_CURRENT);
+				symOCR.ReadConfig(SetupType.ST_CURRENT);
 
 				strResult = "Read OCR Settings Successful";
 			}
@@ -187,7 +187,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 			// Activated fires each time the dialog regains focus, so the fields are reloaded from
 			// the device then and unsaved edits in the boxes are replaced.
 			ImagerResult imgResult = ReadOcrSettings(true);
-			if (imgResult == ImagerResult.IMG_ERR_OK)
+			if (imgResult == ImagerResult.RESULT_SUCCESS)
 			{
 				DisplayOcrSettings();
 			}
@@ -204,7 +204,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 			// If not throw exception
 			if (symOCR == null)
 			{
-				throw new ImagerException(ImagerResult.IMG_ERR_INVALID_PARAM);
+				throw new ImagerException(ImagerResult.RESULT_ERR_PARAMETER);
 			}
 			
 			bool bSuccess = true;
@@ -220,7 +220,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 				ImagerResult imgResult = ReadOcrSettings(false);
 				// A failed re-read leaves the old values on screen but the status still reports
 				// the preset as set.
-				if (imgResult == ImagerResult.IMG_ERR_OK)
+				if (imgResult == ImagerResult.RESULT_SUCCESS)
 				{
 					DisplayOcrSettings();
 				}
@@ -250,7 +250,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 			// If not throw exception
 			if(symOCR == null)
 			{
-				throw new ImagerException(ImagerResult.IMG_ERR_INVALID_PARAM);
+				throw new ImagerException(ImagerResult.RESULT_ERR_PARAMETER);
 			}
 			
 			bool bSuccess = true;
@@ -264,7 +264,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 
 				// Read OCR settings from imager and display
 				ImagerResult imgResult = ReadOcrSettings(false);
-				if (imgResult == ImagerResult.IMG_ERR_OK)
+				if (imgResult == ImagerResult.RESULT_SUCCESS)
 				{
 					DisplayOcrSettings();
 				}
@@ -292,7 +292,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 			// If not throw exception
 			if (symOCR == null)
 			{
-				throw new ImagerException(ImagerResult.IMG_ERR_INVALID_PARAM);
+				throw new ImagerException(ImagerResult.RESULT_ERR_PARAMETER);
 			}
 			
 			// Each field is sent only if it differs from the stored value, and its mask bit tells
@@ -303,7 +303,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 			Cursor.Current = Cursors.WaitCursor;
 			
 			// Set mask to determine which settings to send to imager
-			symOCR.mask = SymBitMask.SYM_MASK_NONE;
+			symOCR.mask = SymBitMask.SYM_BITMASK_NONE;
 
 			// The stored values are overwritten before the write, so if WriteConfig fails
 			// ItemsChanged reports no change and the Apply button stays disabled for edits that
@@ -312,35 +312,35 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 			{
 				symOCR.ocrMode	= newOcrMode;
 
-				symOCR.mask |= SymBitMask.SYM_MASK_MODE_OCR;
+				symOCR.mask |= SymBitMask.SYM_BITMASK_MODE_OCR;
 			}
 			
 			if (TemplateBox.Text != symOCR.template)
 			{
 				symOCR.template = TemplateBox.Text; 
 
-				symOCR.mask |= SymBitMask.SYM_MASK_TEMPLATE_OCR;
+				symOCR.mask |= SymBitMask.SYM_BITMASK_TEMPLATE_OCR;
 			}
 			
 			if (GroupGBox.Text != symOCR.groupG)
 			{
 				symOCR.groupG = GroupGBox.Text;
 
-				symOCR.mask |= SymBitMask.SYM_MASK_GROUP_G_OCR;
+				symOCR.mask |= SymBitMask.SYM_BITMASK_GROUP_G_OCR;
 			}
 
 			if (GroupHBox.Text != symOCR.groupH)
 			{
 				symOCR.groupH = GroupHBox.Text;
 
-				symOCR.mask |= SymBitMask.SYM_MASK_GROUP_H_OCR;
+				symOCR.mask |= SymBitMask.SYM_BITMASK_GROUP_H_OCR;
 			}
 
 			if (CheckCharBox.Text != symOCR.checkChar)
 			{
 				symOCR.checkChar = CheckCharBox.Text;
 
-				symOCR.mask |= SymBitMask.SYM_MASK_CHECK_CHAR_OCR;
+				symOCR.mask |= SymBitMask.SYM_BITMASK_CHECK_CHAR_OCR;
 			}
 
 			try
@@ -352,7 +352,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 				ImagerResult imgResult = ReadOcrSettings(false);
 				// The re-read shows what the device actually stored, which may differ from what
 				// was typed.
-				if (imgResult == ImagerResult.IMG_ERR_OK)
+				if (imgResult == ImagerResult.RESULT_SUCCESS)
 				{
 					DisplayOcrSettings();
 				}
