@@ -122,7 +122,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
     {
         public enum BitMask
         {
-            SEQUENCE_MODE = 0x00000000,
+            SEQUENCE_MODE = 0x00000002,
             SEQUENCE_BARCODES = 0x00000001,
             ALL = 0x00000003
         }
