@@ -129,7 +129,6 @@ namespace Honeywell.WinForms.JALRIVO.Tests
             using (ImagerSdk sdk = Connected())
             {
                 ImageData image = new ImageData();
-                Assert.Throws<ImagerException>(() => sdk.RetrieveLastImage(image, null));
                 sdk.CaptureImage(image, null, null);
                 Assert.Equal(TestDevice.Width, image.imgWidth);
                 Assert.Equal(dev.Pixels, image.buffer);

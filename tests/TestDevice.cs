@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -54,17 +53,27 @@ namespace Honeywell.WinForms.JALRIVO.Tests
         }
 
         /// <summary>
-        /// Runs the message loop until the condition holds or the time is up.
+        /// Runs the application's message loop (Application.Run, so controls see PreProcessMessage
+        /// as in a program) until the condition holds or the time is up.
         /// </summary>
         public static bool Pump(Func<bool> until, int nMilliseconds = 5000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(nMilliseconds);
-            while (!until() && DateTime.Now < end)
+            ApplicationContext loop = new ApplicationContext();
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
             {
-                Application.DoEvents();
-                Thread.Sleep(10);
+                timer.Interval = 10;
+                timer.Tick += (o, e) =>
+                {
+                    if (until() || DateTime.Now >= end)
+                    {
+                        timer.Stop();
+                        loop.ExitThread();
+                    }
+                };
+                timer.Start();
+                Application.Run(loop);
             }
-            Application.DoEvents();
             return until();
         }
 

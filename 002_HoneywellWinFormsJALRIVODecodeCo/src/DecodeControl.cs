@@ -671,6 +671,17 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
             }
             return base.PreProcessMessage(ref msg);
         }
+
+        /// <summary>
+        /// Mono's message loop hands only key-downs to PreProcessMessage, so a key-up that reaches
+        /// the window is routed there; otherwise the trigger key would stay down after one press.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == WM_KEYUP && PreProcessMessage(ref m))
+                return;
+            base.WndProc(ref m);
+        }
         /*---------------------- Private methods ---------------------------*/
         private void SendScanResultMessage(ImagerResult nResult)
         {

@@ -193,6 +193,18 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 			}
 		}
 
+		/// <summary>
+		/// Where no window manager activates the dialog (Mono under Xvfb), Activated never comes,
+		/// so the settings are read when the dialog is shown and is still not the active form.
+		/// </summary>
+		private void OnShown(object sender, EventArgs e)
+		{
+			if (ActiveForm != this)
+			{
+				OnActivated(sender, e);
+			}
+		}
+
 		private void OnItemChanged(object sender, EventArgs e)
 		{
 			UpdateApplyButtonState();
@@ -633,6 +645,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			Text = "OCR Configuration";
 			Activated += new EventHandler(this.OnActivated);
+			Shown += new EventHandler(this.OnShown);
 			FormClosing += OnClosing;
 			OcrGroupBox.ResumeLayout(false);
 			OcrGroupBox.PerformLayout();
