@@ -42,6 +42,15 @@ namespace Honeywell.WinForms.JALRIVO.Tests
             }
         }
 
+        /// <summary>
+        /// Without a window manager the keyboard goes to the window under the pointer.
+        /// </summary>
+        static void PointAt(Control ctl)
+        {
+            System.Drawing.Point pos = ctl.PointToScreen(new System.Drawing.Point(5, 5));
+            Key("mousemove " + pos.X + " " + pos.Y);
+        }
+
         static void Key(string strArgs)
         {
             Process.Start("xdotool", strArgs).WaitForExit();
@@ -182,8 +191,7 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 dc.DataEvent += (o, e) => events.Add(e);
                 dc.TriggerKey = TriggerKeys.TK_F9;
                 dc.DisplayAimID = dc.DisplayCodeID = dc.DisplayCodeModifier = dc.DisplayLength = false;
-                System.Drawing.Point pos = dc.PointToScreen(new System.Drawing.Point(5, 5));
-                Key("mousemove " + pos.X + " " + pos.Y);
+                PointAt(dc);
                 form.Activate();
                 dc.Focus();
                 TestDevice.Pump(() => dc.Focused, 1000);
@@ -210,8 +218,13 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 dc.DisplayAimID = dc.DisplayCodeID = dc.DisplayCodeModifier = dc.DisplayLength = false;
                 dc.LocalHotKeyModifiers = HotKeyModifiers.ModControl;
                 dc.LocalHotKey = TriggerKeys.TK_F7;
-                Key("key ctrl+F7");
+                PointAt(form);
+                Key("keydown ctrl+F7");
                 Assert.True(TestDevice.Pump(() => dc.Text == "AB<GS>C"));
+                Key("keyup ctrl+F7");
+                TestDevice.Pump(() => false, 200);
+                Key("key ctrl+F7");
+                Assert.True(TestDevice.Pump(() => dc.Text == "12345"));
                 dc.LocalHotKey = TriggerKeys.TK_NONE;
 
                 CHotKey global = null;

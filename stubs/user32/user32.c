@@ -197,6 +197,10 @@ static void *event_loop(void *arg)
             XNextEvent(dpy, &ev);
             if (ev.type == KeyPress) {
                 unsigned int state = ev.xkey.state & RELEVANT_MODS;
+                /* As on Windows, only the press is the hotkey's: letting the grab go sends the
+                 * key's release to the focused window. */
+                XUngrabKeyboard(dpy, ev.xkey.time);
+                XFlush(dpy);
                 for (i = 0; i < MAX_HOTKEYS; i++) {
                     if (hotkeys[i].used && hotkeys[i].keycode == ev.xkey.keycode
                         && hotkeys[i].xmods == state) {
