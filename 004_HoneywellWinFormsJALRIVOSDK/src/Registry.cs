@@ -26,16 +26,20 @@ namespace Honeywell.WinForms.JALRIVO.LowLevel
             LOCAL_MACHINE_REGISTRY_KEY
         }
 
-        RegistryKey m_key;
+        RegistryKey m_root;
+        string m_strPath;
+        bool m_bReadOnly;
 
         public Registry()
         {
         }
 
         /// <summary>
-        /// Opens the path below the base key, one name per level, creating missing levels when
-        /// bCreate is set. Any open path is closed first. Returns false when the path cannot be
-        /// opened.
+        /// Checks that the path below the base key opens, one name per level, creating missing
+        /// levels when bCreate is set. The key itself is opened anew for each read and write, so
+        /// values other processes write show up and no key stays open between calls (Mono's
+        /// registry spoils keys left open on a path another key was closed on). Returns false
+        /// when the path cannot be opened.
         /// </summary>
         public bool OpenRegistryPath(eRegBaseKey baseKey, string[] path, bool bReadOnly, bool bCreate)
         {
@@ -47,14 +51,21 @@ namespace Honeywell.WinForms.JALRIVO.LowLevel
 
             try
             {
-                m_key = (bCreate && !bReadOnly) ? root.CreateSubKey(strPath) : root.OpenSubKey(strPath, !bReadOnly);
+                using (RegistryKey key = (bCreate && !bReadOnly) ? root.CreateSubKey(strPath) : root.OpenSubKey(strPath))
+                {
+                    if (key == null)
+                        return false;
+                }
             }
             catch (Exception)
             {
-                m_key = null;
+                return false;
             }
 
-            return m_key != null;
+            m_root = root;
+            m_strPath = strPath;
+            m_bReadOnly = bReadOnly;
+            return true;
         }
 
         /// <summary>
@@ -62,10 +73,14 @@ namespace Honeywell.WinForms.JALRIVO.LowLevel
         /// </summary>
         public object ReadValue(string strName, ref eRegValueType vType)
         {
-            if (m_key == null)
+            if (m_root == null)
                 return null;
 
-            object objVal = m_key.GetValue(strName);
+            object objVal;
+            using (RegistryKey key = m_root.OpenSubKey(m_strPath))
+            {
+                objVal = (key != null) ? key.GetValue(strName) : null;
+            }
 
             if (objVal is int)
                 vType = eRegValueType.INTEGER_REG_VALUE;
@@ -77,14 +92,16 @@ namespace Honeywell.WinForms.JALRIVO.LowLevel
 
         public eRegResult WriteValue(string strName, object objValue, eRegValueType vType)
         {
-            if (m_key == null)
+            if (m_root == null || m_bReadOnly)
                 return eRegResult.REG_ERROR;
 
             try
             {
-                m_key.SetValue(strName, objValue, (vType == eRegValueType.INTEGER_REG_VALUE) ?
-                                                      RegistryValueKind.DWord : RegistryValueKind.String);
-                m_key.Flush();
+                using (RegistryKey key = m_root.CreateSubKey(m_strPath))
+                {
+                    key.SetValue(strName, objValue, (vType == eRegValueType.INTEGER_REG_VALUE) ?
+                                                        RegistryValueKind.DWord : RegistryValueKind.String);
+                }
             }
             catch (Exception)
             {
@@ -96,11 +113,8 @@ namespace Honeywell.WinForms.JALRIVO.LowLevel
 
         public void CloseRegistryPath()
         {
-            if (m_key != null)
-            {
-                m_key.Close();
-                m_key = null;
-            }
+            m_root = null;
+            m_strPath = null;
         }
 
         public void Dispose()
