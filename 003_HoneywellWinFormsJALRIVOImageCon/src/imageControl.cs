@@ -101,7 +101,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 		private bool bUpgradeActive = false;
 		private ImagerSdk.HotKeyEventHandler globalHotKeyHandler = null;
 		private bool bDisposed = false;
-		private eCommPort localPort = 0;
+		private eCommPort localPort = eCommPort.LAST_COM_PORT;
 		private bool bPreviewImage = false;
 		private bool bUpdatingScreen = false;
 		private System.ComponentModel.IContainer components = null;
@@ -749,6 +749,8 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 								}
 								catch (ImagerException exc)
 								{
+									// No capture was started, so nothing will clear the flag later.
+									bScanInProcess = false;
 									if (exc.ResultCode == ImagerResult.RESULT_ERR_NOT_INITIALIZED)
 									{
 										// Returning false lets the key continue through normal
@@ -778,6 +780,19 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 				}
 			}
 			return base.PreProcessMessage(ref msg);
+		}
+		/// <summary>
+		/// Mono's message loop hands only key-down and character messages to PreProcessMessage, so
+		/// the key-up that re-arms the trigger key reaches it from here instead.
+		/// </summary>
+		[Browsable(false)]
+		protected override void WndProc(ref Message msg)
+		{
+			if (msg.Msg == WM_KEYUP && PreProcessMessage(ref msg))
+			{
+				return;
+			}
+			base.WndProc(ref msg);
 		}
 		#endregion
 		#region Local Control Property Access
@@ -1450,9 +1465,9 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 				DisplayImage();
 				if (bAutoSounds)
 				{
-					// The flag was just set to PreviewImageMode, so previews play no sound unless
-					// imageAcqu is null.
-					if (imageAcqu == null || !imageAcqu.previewImage)
+					// The acquisition used (the caller's or imgAcqu) was just set to PreviewImageMode,
+					// so previews play no sound either way.
+					if (!bPreviewImage)
 					{
 						PlaySounds(true);
 					}

@@ -137,8 +137,10 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 m_bConnected = false;
                 --nConnectCount;
 
+                // Not initialized means another instance already closed the one connection, so
+                // this instance is disconnected as asked.
                 ImagerResult res = DecodeDefs.hhpDisconnect();
-                if (res != ImagerResult.RESULT_SUCCESS)
+                if (res != ImagerResult.RESULT_SUCCESS && res != ImagerResult.RESULT_ERR_NOT_INITIALIZED)
                     throw new ImagerException(res);
             }
         }
