@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using Honeywell.WinForms.JALRIVO.SDK;
@@ -48,12 +47,7 @@ namespace Honeywell.WinForms.JALRIVO.Tests
         static void PointAt(Control ctl)
         {
             System.Drawing.Point pos = ctl.PointToScreen(new System.Drawing.Point(5, 5));
-            Key("mousemove " + pos.X + " " + pos.Y);
-        }
-
-        static void Key(string strArgs)
-        {
-            Process.Start("xdotool", strArgs).WaitForExit();
+            TestDevice.Xdotool("mousemove " + pos.X + " " + pos.Y);
         }
 
         [Fact]
@@ -103,7 +97,7 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 comp.HotKeyReceived += (o, e) => pressed = e;
                 comp.HotKey = TriggerKeys.TK_F8;
                 comp.HotKeyModifier = HotKeyModifiers.ModShift;
-                Key("key shift+F8");
+                TestDevice.Xdotool("key shift+F8");
                 Assert.True(TestDevice.Pump(() => pressed != null));
                 Assert.Equal((int)TriggerKeys.TK_F8, pressed.HotKey);
 
@@ -195,14 +189,14 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 form.Activate();
                 dc.Focus();
                 TestDevice.Pump(() => dc.Focused, 1000);
-                Key("key F9");
+                TestDevice.Xdotool("key F9");
                 Assert.True(TestDevice.Pump(() => events.Count == 1));
                 Assert.Equal("12345", dc.Text);
 
                 dc.ScanTimeout = 20000;
-                Key("keydown F9");
+                TestDevice.Xdotool("keydown F9");
                 TestDevice.Pump(() => false, 300);
-                Key("keyup F9");
+                TestDevice.Xdotool("keyup F9");
                 Assert.True(TestDevice.Pump(() => events.Count == 2, 3000));
                 Assert.Equal(ImagerResult.RESULT_ERR_CANCEL, events[1].nResult);
             }
@@ -219,17 +213,17 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 dc.LocalHotKeyModifiers = HotKeyModifiers.ModControl;
                 dc.LocalHotKey = TriggerKeys.TK_F7;
                 PointAt(form);
-                Key("keydown ctrl+F7");
+                TestDevice.Xdotool("keydown ctrl+F7");
                 Assert.True(TestDevice.Pump(() => dc.Text == "AB<GS>C"));
-                Key("keyup ctrl+F7");
+                TestDevice.Xdotool("keyup ctrl+F7");
                 TestDevice.Pump(() => false, 200);
-                Key("key ctrl+F7");
+                TestDevice.Xdotool("key ctrl+F7");
                 Assert.True(TestDevice.Pump(() => dc.Text == "12345"));
                 dc.LocalHotKey = TriggerKeys.TK_NONE;
 
                 CHotKey global = null;
                 Assert.True(dc.RegisterGlobalHotKey(Keys.F6, HotKeyModifiers.ModNone, (o, e) => global = e));
-                Key("key F6");
+                TestDevice.Xdotool("key F6");
                 Assert.True(TestDevice.Pump(() => global != null));
                 Assert.Equal((int)Keys.F6, global.HotKey);
                 Assert.True(dc.UnRegisterGlobalHotKey());

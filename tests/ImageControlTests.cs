@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -39,34 +38,11 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 form.Controls.Add(ctl);
                 ctl.DataEvent += (o, e) => m_events.Add(e);
                 form.Show();
-                Loop(() => false, 200);
+                TestDevice.Pump(() => false, 200);
                 if (bConnect)
                     ctl.Connect(eCommPort.COM3);
                 test(dev, ctl);
             }
-        }
-
-        /// <summary>
-        /// Runs Mono's real message loop until the condition holds or the time is up. Mono's
-        /// Application.DoEvents skips PreProcessMessage, where the trigger key is caught.
-        /// </summary>
-        static bool Loop(Func<bool> until, int nMilliseconds = 5000)
-        {
-            ApplicationContext ctx = new ApplicationContext();
-            DateTime end = DateTime.Now.AddMilliseconds(nMilliseconds);
-            using (Timer timer = new Timer())
-            {
-                timer.Interval = 10;
-                timer.Tick += (o, e) => { if (until() || DateTime.Now > end) ctx.ExitThread(); };
-                timer.Start();
-                Application.Run(ctx);
-            }
-            return until();
-        }
-
-        static void Xdo(string strArgs)
-        {
-            Process.Start("xdotool", strArgs).WaitForExit();
         }
 
         /// <summary>
@@ -140,7 +116,7 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 ctl.CaptureImageNoWait(null, null);
                 ctl.CaptureImage(null, null);
                 Assert.Equal(TestDevice.Width, ctl.ImgData.imgWidth);
-                Assert.True(Loop(() => m_events.Count == 1));
+                Assert.True(TestDevice.Pump(() => m_events.Count == 1));
                 Assert.Equal(300, ctl.ImgData.imgWidth);
             });
         }
@@ -188,14 +164,14 @@ namespace Honeywell.WinForms.JALRIVO.Tests
             {
                 ctl.CaptureImageNoWait(null, null);
                 Assert.Null(ctl.Image);
-                Assert.True(Loop(() => m_events.Count == 1));
+                Assert.True(TestDevice.Pump(() => m_events.Count == 1));
                 Assert.Equal(EventType.ET_IMAGE, m_events[0].EventType);
                 Assert.Equal(dev.Pixels, ctl.ImgData.buffer);
                 Assert.NotNull(ctl.Image);
 
                 File.Delete(dev.PathOf("image.pgm"));
                 ctl.RetrieveLastImageNoWait(null);
-                Assert.True(Loop(() => m_events.Count == 2));
+                Assert.True(TestDevice.Pump(() => m_events.Count == 2));
                 Assert.Equal(dev.Pixels, ctl.ImgData.buffer);
                 Box(ctl).Image = null;
                 ctl.RetrieveLastImage(null);
@@ -212,20 +188,20 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 TextBox other = new TextBox();
                 other.Location = new Point(W + 20, 10);
                 ctl.Parent.Controls.Add(other);
-                Xdo("windowfocus --sync " + ctl.Parent.Handle);
+                TestDevice.Xdotool("windowfocus --sync " + ctl.Parent.Handle);
                 ctl.Focus();
-                Xdo("key F9");
-                Assert.False(Loop(() => m_events.Count > 0, 300));
+                TestDevice.Xdotool("key F9");
+                Assert.False(TestDevice.Pump(() => m_events.Count > 0, 300));
                 ctl.Connect(eCommPort.COM3);
                 other.Focus();
-                Xdo("key F9");
-                Assert.False(Loop(() => m_events.Count > 0, 300));
+                TestDevice.Xdotool("key F9");
+                Assert.False(TestDevice.Pump(() => m_events.Count > 0, 300));
                 ctl.Focus();
-                Xdo("key F9");
-                Assert.True(Loop(() => m_events.Count == 1));
+                TestDevice.Xdotool("key F9");
+                Assert.True(TestDevice.Pump(() => m_events.Count == 1));
                 Assert.Equal(dev.Pixels, ctl.ImgData.buffer);
-                Xdo("key F9");
-                Assert.True(Loop(() => m_events.Count == 2));
+                TestDevice.Xdotool("key F9");
+                Assert.True(TestDevice.Pump(() => m_events.Count == 2));
             }, false);
         }
 
@@ -235,12 +211,12 @@ namespace Honeywell.WinForms.JALRIVO.Tests
             Run((dev, ctl) =>
             {
                 ctl.LocalHotKey = TriggerKeys.TK_F8;
-                Xdo("key F8");
-                Assert.True(Loop(() => m_events.Count == 1));
+                TestDevice.Xdotool("key F8");
+                Assert.True(TestDevice.Pump(() => m_events.Count == 1));
                 Assert.Equal(dev.Pixels, ctl.ImgData.buffer);
                 ctl.LocalHotKey = TriggerKeys.TK_NONE;
-                Xdo("key F8");
-                Assert.False(Loop(() => m_events.Count > 1, 500));
+                TestDevice.Xdotool("key F8");
+                Assert.False(TestDevice.Pump(() => m_events.Count > 1, 500));
             });
         }
 
@@ -255,8 +231,8 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 foreach (string strStep in new[] { "mousemove " + p.X + " " + p.Y, "mousedown 1",
                     "mousemove " + (p.X - 20) + " " + (p.Y - 10), "mousemove " + (p.X - 40) + " " + (p.Y - 30), "mouseup 1" })
                 {
-                    Xdo(strStep);
-                    Loop(() => false, 100);
+                    TestDevice.Xdotool(strStep);
+                    TestDevice.Pump(() => false, 100);
                 }
                 Assert.Equal(new Point(-40, -30), Box(ctl).Location);
                 Assert.Equal(40, HBar(ctl).Value);
@@ -322,11 +298,11 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                     File.WriteAllText(dev.PathOf("scan"), "TEXT battery low\n");
                     other.Connect(eCommPort.COM3);
                     other.CaptureBarcodeNoWait(60000);
-                    Assert.True(Loop(() => m_events.Count == 1));
+                    Assert.True(TestDevice.Pump(() => m_events.Count == 1));
                     Assert.Equal(EventType.ET_TEXT_MSG, m_events[0].EventType);
                     Assert.Equal("battery low", ctl.TextMsgData.message);
                     ctl.CancelIO();
-                    Assert.True(Loop(() => barcode != null, 2000));
+                    Assert.True(TestDevice.Pump(() => barcode != null, 2000));
                     Assert.Equal(ImagerResult.RESULT_ERR_CANCEL, barcode.nResult);
                 });
             }
@@ -408,13 +384,13 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                     Assert.Contains("pass.wav", watch.Opened());
                     File.Delete(dev.PathOf("image.pgm"));
                     ctl.CaptureImageNoWait(null, null);
-                    Assert.True(Loop(() => m_events.Count == 1));
+                    Assert.True(TestDevice.Pump(() => m_events.Count == 1));
                     Assert.Equal(ImagerResult.RESULT_ERR_BAD_FILE, m_events[0].nResult);
                     string strOpened = watch.Opened();
                     Assert.True(strOpened.Contains("fail.wav") && !strOpened.Contains("pass.wav"), strOpened);
                     ctl.AutoSounds = false;
                     ctl.CaptureImageNoWait(null, null);
-                    Assert.True(Loop(() => m_events.Count == 2));
+                    Assert.True(TestDevice.Pump(() => m_events.Count == 2));
                     Assert.DoesNotContain(".wav", watch.Opened());
                 }
             });
@@ -432,7 +408,7 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 {
                     ctl.CaptureImageNoWait(acqu, null);
                     Assert.False(acqu.previewImage);
-                    Assert.True(Loop(() => m_events.Count == 1));
+                    Assert.True(TestDevice.Pump(() => m_events.Count == 1));
                     Assert.Equal(dev.Pixels, ctl.ImgData.buffer);
                     Assert.NotNull(ctl.Image);
                     ctl.CaptureImage(null, null);
@@ -448,12 +424,12 @@ namespace Honeywell.WinForms.JALRIVO.Tests
             {
                 List<CHotKey> keys = new List<CHotKey>();
                 Assert.True(ctl.RegisterGlobalHotKey(Keys.F7, HotKeyModifiers.ModNone, (o, e) => keys.Add(e)));
-                Xdo("key F7");
-                Assert.True(Loop(() => keys.Count == 1));
+                TestDevice.Xdotool("key F7");
+                Assert.True(TestDevice.Pump(() => keys.Count == 1));
                 Assert.Equal((int)Keys.F7, keys[0].HotKey);
                 Assert.True(ctl.UnRegisterGlobalHotKey());
-                Xdo("key F7");
-                Assert.False(Loop(() => keys.Count > 1, 500));
+                TestDevice.Xdotool("key F7");
+                Assert.False(TestDevice.Pump(() => keys.Count > 1, 500));
             }, false);
         }
     }

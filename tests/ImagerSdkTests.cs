@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using Honeywell.WinForms.JALRIVO.SDK;
 using Xunit;
@@ -261,7 +260,7 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 CHotKey pressed = null;
                 Assert.True(sdk.RegisterLocalHotKey(TriggerKeys.TK_F9, HotKeyModifiers.ModNone, (o, e) => pressed = e));
                 Assert.Throws<ImagerException>(() => new ImagerSdk().RegisterLocalHotKey(TriggerKeys.TK_F9, HotKeyModifiers.ModNone, null));
-                Process.Start("xdotool", "key F9").WaitForExit();
+                TestDevice.Xdotool("key F9");
                 Assert.True(TestDevice.Pump(() => pressed != null));
                 Assert.Equal((int)TriggerKeys.TK_F9, pressed.HotKey);
                 Assert.True(sdk.UnRegisterLocalHotKey(TriggerKeys.TK_F9));

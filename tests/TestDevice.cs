@@ -77,6 +77,14 @@ namespace Honeywell.WinForms.JALRIVO.Tests
             return until();
         }
 
+        /// <summary>
+        /// Presses keys or moves the mouse on the X display the tests run on.
+        /// </summary>
+        public static void Xdotool(string strArgs)
+        {
+            System.Diagnostics.Process.Start("xdotool", strArgs).WaitForExit();
+        }
+
         public void Dispose()
         {
             try
