@@ -71,10 +71,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         /// </summary>
         public void SetToDefaults(bool bWriteToFlash)
         {
-            ImagerResult res = DecodeDefs.hhpSetConfigItemToDefaults(ConfigItem.CI_SYMBOLOGY, bWriteToFlash);
-
-            if (res != ImagerResult.RESULT_SUCCESS)
-                throw new ImagerException(res);
+            SymbologyConfig.SetSymbologiesToDefaults(bWriteToFlash);
         }
 
         public SymBitMask mask
@@ -149,10 +146,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
 
         public void SetToDefaults(bool bWriteToFlash)
         {
-            ImagerResult res = DecodeDefs.hhpSetConfigItemToDefaults(ConfigItem.CI_SYMBOLOGY, bWriteToFlash);
-
-            if (res != ImagerResult.RESULT_SUCCESS)
-                throw new ImagerException(res);
+            SymbologyConfig.SetSymbologiesToDefaults(bWriteToFlash);
         }
 
         public SymBitMask mask

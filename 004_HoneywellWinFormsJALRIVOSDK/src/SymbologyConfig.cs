@@ -122,6 +122,18 @@ namespace Honeywell.WinForms.JALRIVO.SDK
             return "";
         }
 
+        /// <summary>
+        /// One configuration item holds every symbology, so a symbology's SetToDefaults restores
+        /// them all.
+        /// </summary>
+        internal static void SetSymbologiesToDefaults(bool bWriteToFlash)
+        {
+            ImagerResult res = DecodeDefs.hhpSetConfigItemToDefaults(ConfigItem.CI_SYMBOLOGY, bWriteToFlash);
+
+            if (res != ImagerResult.RESULT_SUCCESS)
+                throw new ImagerException(res);
+        }
+
         internal static bool HasRange(SymID symId)
         {
             return m_symMinMax[(int)symId, 1] > 0;
