@@ -256,34 +256,12 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         /// </summary>
         public void UpgradeFirmware(string strFileName)
         {
-            ImagerResult res;
-
-            ImagerMessageWindow.bCodeDownloadInProgress = true;
-            try
-            {
-                res = DecodeDefs.hhpUpgradeFirmware(strFileName);
-            }
-            finally
-            {
-                ImagerMessageWindow.bCodeDownloadInProgress = false;
-            }
-            CheckResult(res);
+            Upgrade(DecodeDefs.hhpUpgradeFirmware, strFileName);
         }
 
         public void UpgradeBootCode(string strFileName)
         {
-            ImagerResult res;
-
-            ImagerMessageWindow.bCodeDownloadInProgress = true;
-            try
-            {
-                res = DecodeDefs.hhpUpgradeBootCode(strFileName);
-            }
-            finally
-            {
-                ImagerMessageWindow.bCodeDownloadInProgress = false;
-            }
-            CheckResult(res);
+            Upgrade(DecodeDefs.hhpUpgradeBootCode, strFileName);
         }
 
         public void SendActionCommand(ActionType type, EnableState state)
@@ -390,6 +368,26 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         {
             if (res != ImagerResult.RESULT_SUCCESS)
                 throw new ImagerException(res);
+        }
+
+        /// <summary>
+        /// The message window forwards flashing messages only while the flag is set, so it is
+        /// set for the call alone.
+        /// </summary>
+        static void Upgrade(Func<string, ImagerResult> flash, string strFileName)
+        {
+            ImagerResult res;
+
+            ImagerMessageWindow.bCodeDownloadInProgress = true;
+            try
+            {
+                res = flash(strFileName);
+            }
+            finally
+            {
+                ImagerMessageWindow.bCodeDownloadInProgress = false;
+            }
+            CheckResult(res);
         }
 
         void OnBarcode(Object obj, CBarcodeEvent e)

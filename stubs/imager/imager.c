@@ -1167,6 +1167,9 @@ int hhpReadConfigItem(int32_t setupType, int32_t item, void *cfg)
 /* Copy a field the mask sends and name it in the log line (without its "m_"). */
 #define SEND(bit, field, fmt) \
     if (m & (bit)) { d->field = src->field; add(line, linesize, " %s" fmt, #field + 2, src->field); }
+#define SEND_TEXT(bit, field) \
+    if (m & (bit)) { memcpy(d->field, src->field, sizeof d->field); add(line, linesize, " %s=", #field + 2); \
+                     add_quoted(line, linesize, src->field, sizeof src->field); }
 
 static void write_fields(int item, int size, uint8_t *cur, const void *cfg, char *line, size_t linesize)
 {
@@ -1226,26 +1229,10 @@ static void write_fields(int item, int size, uint8_t *cur, const void *cfg, char
         m = src->m_mask;
         add(line, linesize, " sym=%d mask=0x%X", src->m_symId, (unsigned)m);
         SEND(0x08, m_ocrMode, "=%d")
-        if (m & 0x10) {
-            memcpy(d->m_template, src->m_template, sizeof d->m_template);
-            add(line, linesize, " template=");
-            add_quoted(line, linesize, src->m_template, sizeof src->m_template);
-        }
-        if (m & 0x20) {
-            memcpy(d->m_groupG, src->m_groupG, sizeof d->m_groupG);
-            add(line, linesize, " groupG=");
-            add_quoted(line, linesize, src->m_groupG, sizeof src->m_groupG);
-        }
-        if (m & 0x40) {
-            memcpy(d->m_groupH, src->m_groupH, sizeof d->m_groupH);
-            add(line, linesize, " groupH=");
-            add_quoted(line, linesize, src->m_groupH, sizeof src->m_groupH);
-        }
-        if (m & 0x80) {
-            memcpy(d->m_checkChar, src->m_checkChar, sizeof d->m_checkChar);
-            add(line, linesize, " checkChar=");
-            add_quoted(line, linesize, src->m_checkChar, sizeof src->m_checkChar);
-        }
+        SEND_TEXT(0x10, m_template)
+        SEND_TEXT(0x20, m_groupG)
+        SEND_TEXT(0x40, m_groupH)
+        SEND_TEXT(0x80, m_checkChar)
     }
 }
 

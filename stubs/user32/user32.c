@@ -313,27 +313,7 @@ int PostMessage(void *hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam)
     return stub_post_message(hwnd, msg, wparam, lparam);
 }
 
-int PostMessageA(void *hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam)
-{
-    return stub_post_message(hwnd, msg, wparam, lparam);
-}
-
-int PostMessageW(void *hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam)
-{
-    return stub_post_message(hwnd, msg, wparam, lparam);
-}
-
 intptr_t SendMessage(void *hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam)
-{
-    return stub_send_message(hwnd, msg, wparam, lparam);
-}
-
-intptr_t SendMessageA(void *hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam)
-{
-    return stub_send_message(hwnd, msg, wparam, lparam);
-}
-
-intptr_t SendMessageW(void *hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam)
 {
     return stub_send_message(hwnd, msg, wparam, lparam);
 }
