@@ -57,6 +57,23 @@ namespace Honeywell.WinForms.JALRIVO.Tests
         }
 
         [Fact]
+        public void OnlyTheLastConnectedInstanceClosesTheConnection()
+        {
+            using (TestDevice dev = new TestDevice(SCAN))
+            using (ImagerSdk a = Connected())
+            using (ImagerSdk b = Connected())
+            {
+                a.Disconnect();
+                DecodeData data = new DecodeData();
+                b.CaptureBarcode(data, 1000);
+                Assert.Equal("AB\u001DC", data.message);
+                Assert.DoesNotContain("disconnect", dev.Log);
+                b.Disconnect();
+                Assert.Contains("disconnect COM3", dev.Log);
+            }
+        }
+
+        [Fact]
         public void CaptureBarcodeReadsTheNextScanLine()
         {
             using (new TestDevice(SCAN))
@@ -138,10 +155,15 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 Assert.Equal(dev.Pixels, last.buffer);
 
                 List<CImageEvent> events = new List<CImageEvent>();
+                List<CTransferProgress> progress = new List<CTransferProgress>();
                 sdk.imageEvent += (o, e) => events.Add(e);
+                sdk.transferEvent += (o, e) => progress.Add(e);
                 sdk.RetrieveLastImageNoWait(null);
                 Assert.True(TestDevice.Pump(() => events.Count == 1));
                 Assert.Equal(dev.Pixels, events[0].Image.buffer);
+                Assert.True(progress[0].BytesReceived < dev.Pixels.Length);
+                Assert.All(progress, p => Assert.Equal(dev.Pixels.Length, p.TotalBytesToTransfer));
+                Assert.Equal(100, progress[progress.Count - 1].PercentComplete);
             }
         }
 

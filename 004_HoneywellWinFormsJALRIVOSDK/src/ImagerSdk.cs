@@ -135,10 +135,12 @@ namespace Honeywell.WinForms.JALRIVO.SDK
             if (m_bConnected)
             {
                 m_bConnected = false;
-                --nConnectCount;
 
-                // Not initialized means another instance already closed the one connection, so
-                // this instance is disconnected as asked.
+                // The library holds one connection for the process, so only the last connected
+                // instance closes it.
+                if (--nConnectCount > 0)
+                    return;
+
                 ImagerResult res = DecodeDefs.hhpDisconnect();
                 if (res != ImagerResult.RESULT_SUCCESS && res != ImagerResult.RESULT_ERR_NOT_INITIALIZED)
                     throw new ImagerException(res);

@@ -619,6 +619,7 @@ static void *worker(void *arg)
     Image img;
     void *hwnd;
     int r, bc, posts[2], nposts, i;
+    long total;
     (void)arg;
     for (;;) {
         pthread_mutex_lock(&mu);
@@ -658,11 +659,15 @@ static void *worker(void *arg)
             break;
         }
         free(img.pix);
+        total = j.kind != JOB_BARCODE && r == RESULT_SUCCESS ? (long)img.w * img.h : 0;
 
         pthread_mutex_lock(&mu);
         hwnd = conn_hwnd;
         pthread_mutex_unlock(&mu);
         end_capture();
+        /* the image's transfer in quarters, as for an upgrade, ahead of its result */
+        for (i = 1; hwnd && total > 0 && i <= 4; i++)
+            stub_post_message(hwnd, WM_HHP_PROGRESS_HWND_MSG, (intptr_t)(total * i / 4), (intptr_t)total);
         for (i = 0; i < nposts; i++)
             post_event(hwnd, posts[i]);
     }
