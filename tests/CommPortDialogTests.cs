@@ -115,6 +115,10 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                     File.WriteAllText(dev.PathOf("ports"), "7 HID_KB_PORT Keyboard Imager\n1 USB_PORT First Imager\n");
                     Find<Button>(form, "buttonReloadPorts").PerformClick();
                     Assert.Equal(new[] { "COM1: - USB_PORT - First Imager", "COM7: - HID_KB_PORT - Keyboard Imager" }, Items(form));
+
+                    File.WriteAllText(dev.PathOf("ports"), "");
+                    Find<Button>(form, "buttonReloadPorts").PerformClick();
+                    Assert.Empty(Items(form));
                 });
             }
         }

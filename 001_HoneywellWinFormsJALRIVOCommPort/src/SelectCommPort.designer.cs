@@ -292,12 +292,12 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
             }
 
             CommPortCombo.SelectedIndex = -1;
+            CommPortCombo.Items.Clear();
 
 			if ( m_imgrEnum.NumberOfImagers > 0 && m_nIndexes != null )
 			{
 				imagerInfo = new ImagerDeviceInfo();
 
-                CommPortCombo.Items.Clear();
                 m_nNumVisible = 0;
                 bool bName = true;
 
