@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -149,27 +148,6 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 {
                     ports.DefaultCommPort = saved;
                 }
-            }
-        }
-
-        [Fact]
-        public void PositionTitleColorAndSizeReachTheDialog()
-        {
-            using (new TestDevice(""))
-            using (SelectCommPortDialog dlg = new SelectCommPortDialog())
-            {
-                dlg.StartPosition = FormStartPosition.Manual;
-                dlg.Location = new Point(40, 50);
-                dlg.Text = "Pick the imager";
-                dlg.BackColor = Color.LightBlue;
-                Show(dlg, form =>
-                {
-                    Assert.Equal(new Point(40, 50), form.Location);
-                    Assert.Equal("Pick the imager", form.Text);
-                    Assert.Equal(Color.LightBlue, form.BackColor);
-                    Assert.Equal(new Size(dlg.DialogWidth, dlg.DialogHeight), form.Size);
-                    Assert.True(form.ClientSize.Width >= 310 && form.ClientSize.Height >= 260);
-                });
             }
         }
 

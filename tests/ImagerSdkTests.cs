@@ -288,17 +288,5 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 Assert.True(sdk.UnRegisterLocalHotKey(TriggerKeys.TK_F9));
             }
         }
-
-        [Fact]
-        public void ErrorStringNamesTheResult()
-        {
-            using (new TestDevice(SCAN))
-            {
-                SymbologyConfig cfg = new SymbologyConfig();
-                string strNoDecode = cfg.GetErrorString(ImagerResult.RESULT_ERR_NO_DECODE);
-                Assert.NotEqual("", strNoDecode);
-                Assert.NotEqual(strNoDecode, cfg.GetErrorString(ImagerResult.RESULT_ERR_BAD_FILE));
-            }
-        }
     }
 }

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the user32.dll and winmm.dll entry points the project calls
- * (GetCursorPos, RegisterHotKey, UnregisterHotKey, PostMessage, SendMessage,
- * PlaySound), for running under Mono on Linux with X11. Built with
+ * (GetCursorPos, RegisterHotKey, UnregisterHotKey, PostMessage, PlaySound),
+ * for running under Mono on Linux with X11. Built with
  * ../common/monomsg.c into libuser32stub.so; Mono finds it through a
  * <dllmap> in the assembly's .dll.config.
  */
@@ -313,11 +313,6 @@ int PostMessage(void *hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam)
     return stub_post_message(hwnd, msg, wparam, lparam);
 }
 
-intptr_t SendMessage(void *hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam)
-{
-    return stub_send_message(hwnd, msg, wparam, lparam);
-}
-
 /* ---- winmm ---- */
 
 /* Nothing is played: the answer is whether the file could be read. */
@@ -334,9 +329,4 @@ int PlaySound(const char *name, void *hmod, unsigned int flags)
         return 0;
     fclose(f);
     return 1;
-}
-
-int PlaySoundA(const char *name, void *hmod, unsigned int flags)
-{
-    return PlaySound(name, hmod, flags);
 }
