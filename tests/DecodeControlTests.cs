@@ -166,6 +166,11 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 dc.DisplayAimID = dc.DisplayCodeID = dc.DisplayCodeModifier = dc.DisplayLength = false;
                 List<DataEvent> events = new List<DataEvent>();
                 dc.DataEvent += (o, e) => events.Add(e);
+                dc.Disconnect();
+                Assert.Throws<ImagerException>(() => dc.CaptureBarcodeNoWait());
+                Assert.Equal(ImagerResult.RESULT_ERR_NOT_INITIALIZED,
+                             Assert.Throws<ImagerException>(() => dc.CaptureIntelligentImageNoWait()).ResultCode);
+                dc.Connect();
                 dc.CaptureBarcodeNoWait();
                 ImagerException e2 = Assert.Throws<ImagerException>(() => dc.CaptureBarcode());
                 Assert.Equal(ImagerResult.RESULT_ERR_SCAN_IN_ACTION, e2.ResultCode);
@@ -189,6 +194,10 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 form.Activate();
                 dc.Focus();
                 TestDevice.Pump(() => dc.Focused, 1000);
+                dc.Disconnect();
+                TestDevice.Xdotool("key F9");
+                TestDevice.Pump(() => false, 300);
+                dc.Connect();
                 TestDevice.Xdotool("key F9");
                 Assert.True(TestDevice.Pump(() => events.Count == 1));
                 Assert.Equal("12345", dc.Text);

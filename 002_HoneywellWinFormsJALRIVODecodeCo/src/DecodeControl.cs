@@ -301,8 +301,10 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
         {
             if (bScanActive)
                 throw new ImagerException(ImagerResult.RESULT_ERR_SCAN_IN_ACTION);
-            bScanActive = true;
             imager.CaptureBarcodeNoWait(nScanTimeout);
+            // Set once the capture has started: a refused one sends no event to clear it, and
+            // the event of a started one comes through the message loop after this returns.
+            bScanActive = true;
         }
 
         /// <summary>
@@ -357,8 +359,10 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
         {
             if (bScanActive)
                 throw new ImagerException(ImagerResult.RESULT_ERR_SCAN_IN_ACTION);
-            bScanActive = true;
             imager.CaptureIntelligentImageNoWait(iqImageSettings,nScanTimeout);
+            // Set once the capture has started: a refused one sends no event to clear it, and
+            // the event of a started one comes through the message loop after this returns.
+            bScanActive = true;
         }
 
         /// <summary>
@@ -638,10 +642,21 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                             {
                                 bScanActive = true;
                                 keyDown = true;
-                                if (triggerScanMode == ScanMode.SM_STANDARD_SCAN)
-                                    imager.CaptureBarcodeNoWait(nScanTimeout);
-                                else
-                                    imager.CaptureIntelligentImageNoWait(iqImageSettings,nScanTimeout);
+                                try
+                                {
+                                    if (triggerScanMode == ScanMode.SM_STANDARD_SCAN)
+                                        imager.CaptureBarcodeNoWait(nScanTimeout);
+                                    else
+                                        imager.CaptureIntelligentImageNoWait(iqImageSettings,nScanTimeout);
+                                }
+                                catch (ImagerException)
+                                {
+                                    // No capture was started, so no event clears the flag and the
+                                    // key-up has nothing to cancel. A key handler has no caller to
+                                    // hand the error to; thrown, it would end the message loop.
+                                    bScanActive = false;
+                                    keyDown = false;
+                                }
                              }
                         }
                         // Also returned for auto-repeated key-downs, so held keys never type into
