@@ -221,6 +221,35 @@ namespace Honeywell.WinForms.JALRIVO.Tests
         }
 
         [Fact]
+        public void CaptureWhoseImageIsDroppedWhileInactiveLeavesTheControlFreeOnReactivation()
+        {
+            Run((dev, ctl) =>
+            {
+                // The hotkey's key-up goes to another control, as when the control lacks focus.
+                TextBox other = new TextBox();
+                ctl.Parent.Controls.Add(other);
+                other.Focus();
+                ctl.LocalHotKey = TriggerKeys.TK_F8;
+                // The transfer progress, posted ahead of the image, makes the control inactive.
+                bool bDrop = false;
+                ctl.TransferProgressEvent += (o, e) => ctl.ControlActive = !bDrop;
+                foreach (Action start in new Action[] { () => ctl.CaptureImageNoWait(null, null), () => TestDevice.Xdotool("key F8") })
+                {
+                    bDrop = true;
+                    start();
+                    Assert.True(TestDevice.Pump(() => !ctl.ControlActive));
+                    TestDevice.Pump(() => false, 300);
+                    Assert.Empty(m_events);
+                    bDrop = false;
+                    ctl.ControlActive = true;
+                    start();
+                    Assert.True(TestDevice.Pump(() => m_events.Count == 1));
+                    m_events.Clear();
+                }
+            });
+        }
+
+        [Fact]
         public void DragInNormalModePansThePictureAndMovesTheScrollBars()
         {
             Run((dev, ctl) =>

@@ -179,7 +179,9 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 			hScroll.Minimum = minScrollValue;
 			hScroll.LargeChange = maxHorizScrollValue / 10;
 			hScroll.SmallChange = hScroll.LargeChange / 10;
-			hScroll.Maximum = maxHorizScrollValue - 1 + vScroll.LargeChange;
+			// LargeChange reads back no larger than the default range (101) until Maximum is
+			// raised, so the 128 just set is added as such: Maximum is 1407, the top Value 1280.
+			hScroll.Maximum = maxHorizScrollValue - 1 + maxHorizScrollValue / 10;
 			vScroll.Parent = this;
 			vScroll.Visible = true;
 			vScroll.Enabled = true;
@@ -201,9 +203,12 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 		private void ReceivedTriggeredImage(object obj, CImageEvent imageEvent)
 		{
 			// While the control is inactive, incoming images are dropped entirely: no display, no
-			// event and no sound. bScanInProcess is also left unchanged.
+			// event and no sound. The capture has ended all the same, so the busy flag and a
+			// hotkey's key-down flag are cleared here as they are below.
 			if (!bControlActive)
 			{
+				bScanInProcess = false;
+				bKeyDown = bKeyDown && !bHotKeyTrigger;
 				return;
 			}
 			bValidImage = true;
@@ -222,7 +227,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 			image = imageEvent.Image;
 			DisplayImage();
 			// This is where an asynchronous capture started by CaptureImageNoWait or the trigger
-			// key clears the in-progress flag.
+			// key clears the in-progress flag (in the inactive branch above when dropped).
 			bScanInProcess = false;
 			if (DataEvent != null)
 			{
@@ -394,8 +399,8 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
         protected void OnMouseUp(Object sender, System.Windows.Forms.MouseEventArgs e)
         {
 			this.Focus();
-            // A drag is not ended here in preview mode, so bMouseDown stays set in that case.
-            if (this.imageBox.SizeMode == PictureBoxSizeMode.Normal && !bPreviewImage)
+            // OnMouseDown starts a drag in preview mode too, so the release ends it in either mode.
+            if (this.imageBox.SizeMode == PictureBoxSizeMode.Normal)
             {
                 bMouseDown = false;
                 this.Cursor = Cursors.Arrow;
