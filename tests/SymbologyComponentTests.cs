@@ -191,7 +191,7 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                     fields[2].Text = "H";
                 });
                 Assert.Equal(new[] { "OCR" }, asked);
-                Assert.EndsWith("config written CI_SYMBOLOGY sym=14 mask=0x40 groupH=\"H\"\n", device.Log);
+                Assert.EndsWith("config written CI_SYMBOLOGY sym=14 mask=0xC0 groupH=\"H\" checkChar=\"7\"\n", device.Log);
                 imager.Disconnect();
             }
         }

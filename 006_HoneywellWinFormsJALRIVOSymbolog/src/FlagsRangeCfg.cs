@@ -41,13 +41,13 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
         {
           m_flagsOnly = null;
           m_flagsRange.mask = SymBitMask.SYM_BITMASK_ALL;
-          m_flagsRange.ReadConfig( SetupType.ST_FACTORY );
+          m_flagsRange.ReadConfig( SetupType.ST_CURRENT );
         }
         else if (m_flagsOnly != null)
         {
           m_flagsRange = null;
           m_flagsOnly.mask = SymBitMask.SYM_BITMASK_ALL;
-          m_flagsOnly.ReadConfig( SetupType.ST_FACTORY );
+          m_flagsOnly.ReadConfig( SetupType.ST_CURRENT );
         }
         DisplayCheckLabels();
         DisplayValues();
@@ -494,13 +494,18 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
     {
       SymFlags symCurrFlags = CalculateSymFlags();
       SymFlags symPrevFlags = (m_flagsRange != null) ? m_flagsRange.flags : m_flagsOnly.flags;
+      // Kept so that a failed write puts the stored values back and the edits still count as unsaved.
+      SymFlags symSavedFlags = symPrevFlags;
+      int nSavedMin = (m_flagsRange != null) ? m_flagsRange.minLength : 0;
+      int nSavedMax = (m_flagsRange != null) ? m_flagsRange.maxLength : 0;
       // Only the fields that differ from the stored configuration are marked in the mask, so
-      // WriteConfig sends just those fields.
+      // WriteConfig sends just those fields. As in ItemsChanged, only the flags this symbol can
+      // change are compared and replaced; its read-only bits are written back as they were.
       SymBitMask   maskset = 0;
-      if (symCurrFlags != symPrevFlags)
+      if ((symCurrFlags & symAllFlags) != (symPrevFlags & symAllFlags))
       {
         maskset |= SymBitMask.SYM_BITMASK_FLAGS;
-        symPrevFlags = symCurrFlags;
+        symPrevFlags = (symPrevFlags & ~symAllFlags) | symCurrFlags;
       }
       if (m_flagsRange != null)
       {
@@ -528,14 +533,14 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
             m_flagsRange.WriteConfig( true );
             // Reads the configuration back after writing, so the form shows what the device holds
             // rather than what was requested.
-            m_flagsRange.ReadConfig( SetupType.ST_FACTORY );
+            m_flagsRange.ReadConfig( SetupType.ST_CURRENT );
           }
           else
           {
             m_flagsOnly.flags = symPrevFlags;
             m_flagsOnly.mask = maskset;
             m_flagsOnly.WriteConfig( true );
-            m_flagsOnly.ReadConfig( SetupType.ST_FACTORY );
+            m_flagsOnly.ReadConfig( SetupType.ST_CURRENT );
           }
           ReadSymbologySettings();
           StatusBox.Text = "Apply Settings Successful";
@@ -547,6 +552,14 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
         {
           StatusBox.Text = string.Format( "Apply Settings Failed: {0}", symCfg.GetErrorString( err.ResultCode ) );
           bSuccess = false;
+          if (m_flagsRange != null)
+          {
+            m_flagsRange.flags = symSavedFlags;
+            m_flagsRange.minLength = nSavedMin;
+            m_flagsRange.maxLength = nSavedMax;
+          }
+          else
+            m_flagsOnly.flags = symSavedFlags;
         }
         finally
         {
@@ -559,10 +572,13 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 
     private void OnClosing( object sender, FormClosingEventArgs e )
     {
-      // Offers to save only when something changed. The form closes whatever the answer, and a
-      // failed save is only reported in the status box.
+      // Offers to save only when something changed. A failed save leaves the edits unsaved, so
+      // the form then stays open with the failure in the status box.
       if(ItemsChanged() && MessageBox.Show( "Do You Wish To Save Changes?", SymbologyConfig.SymbologyNameFromSymID( m_symId ), MessageBoxButtons.YesNo, MessageBoxIcon.Question ) == DialogResult.Yes)
+      {
         OnApplySettings(sender, new EventArgs());
+        e.Cancel = ItemsChanged();
+      }
     } // OnClosing
 
   } // FlagsRangeCfg

@@ -184,8 +184,9 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 
 		private void OnActivated(object sender, EventArgs e)
 		{
-			// Activated fires each time the dialog regains focus, so the fields are reloaded from
-			// the device then and unsaved edits in the boxes are replaced.
+			// Activated fires each time the dialog regains focus, so the fields are read from the
+			// device on the first one only and later ones keep unsaved edits in the boxes.
+			Activated -= new EventHandler(this.OnActivated);
 			ImagerResult imgResult = ReadOcrSettings(true);
 			if (imgResult == ImagerResult.RESULT_SUCCESS)
 			{
@@ -317,9 +318,10 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 			// Set mask to determine which settings to send to imager
 			symOCR.mask = SymBitMask.SYM_BITMASK_NONE;
 
-			// The stored values are overwritten before the write, so if WriteConfig fails
-			// ItemsChanged reports no change and the Apply button stays disabled for edits that
-			// never reached the device.
+			// The stored values are overwritten before the write; they are kept here so that a
+			// failed write puts them back and the edits still count as unsaved.
+			OCRMode savedOcrMode = symOCR.ocrMode;
+			string[] strSaved = { symOCR.template, symOCR.groupG, symOCR.groupH, symOCR.checkChar };
 			if (symOCR.ocrMode != newOcrMode)
 			{
 				symOCR.ocrMode	= newOcrMode;
@@ -379,6 +381,11 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 				// Error Return
 				StatusBox.Text = String.Format("Apply {0} Settings Failed: {1}",SymbologyConfig.SymbologyNameFromSymID(SymID.SYM_OCR),
 												symOCR.GetErrorString(ImgException.ResultCode));
+				symOCR.ocrMode = savedOcrMode;
+				symOCR.template = strSaved[0];
+				symOCR.groupG = strSaved[1];
+				symOCR.groupH = strSaved[2];
+				symOCR.checkChar = strSaved[3];
 			}
 			finally
 			{
@@ -395,9 +402,10 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 				if (MessageBox.Show("Do You Wish To Save Changes?", SymbologyConfig.SymbologyNameFromSymID(SymID.SYM_OCR),
 					MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
 				{
-					// The close is not cancelled, so if the apply fails the dialog still closes
-					// and the edits are lost.
+					// A failed apply leaves the edits unsaved, so the dialog then stays open with
+					// the failure in the status box.
 					OnApplySettings(sender, new EventArgs());
+					e.Cancel = ItemsChanged();
 				}				
 			}
 		} 
