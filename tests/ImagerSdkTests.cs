@@ -74,6 +74,22 @@ namespace Honeywell.WinForms.JALRIVO.Tests
         }
 
         [Fact]
+        public void ALateResultForADisposedImagerReachesNoNewOne()
+        {
+            using (new TestDevice(SCAN))
+            {
+                using (ImagerSdk old = Connected())
+                    old.CaptureBarcodeNoWait(1000);
+                using (ImagerSdk sdk = new ImagerSdk())
+                {
+                    CBarcodeEvent late = null;
+                    sdk.barcodeEvent += (o, e) => late = e;
+                    Assert.False(TestDevice.Pump(() => late != null, 1000));
+                }
+            }
+        }
+
+        [Fact]
         public void CaptureBarcodeReadsTheNextScanLine()
         {
             using (new TestDevice(SCAN))
@@ -183,6 +199,10 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 port.SetToDefaults(false);
                 port.ReadConfig(SetupType.ST_CURRENT);
                 Assert.Equal(oldRate, port.BaudRate);
+                SerialPortConfig portSet = new SerialPortConfig();
+                portSet.BaudRate = eBaudRate.SERIAL_BAUD_9600;
+                Assert.Equal(port.DataBits, portSet.DataBits);
+                Assert.Equal(eBaudRate.SERIAL_BAUD_9600, portSet.BaudRate);
 
                 SequenceMode seq = sdk.seqMode;
                 SequenceBarcode code = new SequenceBarcode();
@@ -193,6 +213,10 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 SequenceMode seqRead = new SequenceMode();
                 Assert.Equal(1, seqRead.NumberOfBarcodes);
                 Assert.Equal(SequenceMode.SeqModes.SEQ_MODE_ENABLED, seqRead.SeqMode);
+                SequenceMode seqEdit = new SequenceMode();
+                seqEdit.RemoveSequenceBarcode(0);
+                Assert.Equal(0, seqEdit.NumberOfBarcodes);
+                seqEdit.WriteSequenceMode(false);
 
                 BeeperConfig beeper = sdk.beeperCfg;
                 int oldFreq = beeper.goodReadFreq;
@@ -207,6 +231,10 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 beeperRead.ReadConfig(SetupType.ST_CURRENT);
                 Assert.Equal(oldFreq, beeperRead.goodReadFreq);
                 Assert.Contains("defaults restored", dev.Log);
+                BeeperConfig beeperSet = new BeeperConfig();
+                beeperSet.beepsOnError = 5;
+                Assert.Equal(oldFreq, beeperSet.goodReadFreq);
+                Assert.Equal(5, beeperSet.beepsOnError);
             }
         }
 
@@ -228,6 +256,10 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 SdkTimeouts timeoutsRead = new SdkTimeouts();
                 timeoutsRead.ReadConfig();
                 Assert.Equal(1234, timeoutsRead.ConnectionTimeout);
+                timeouts = new SdkTimeouts();
+                timeouts.ConfigTimeout = 2500;
+                Assert.Equal(1234, timeouts.ConnectionTimeout);
+                Assert.Equal(2500, timeouts.ConfigTimeout);
             }
         }
 

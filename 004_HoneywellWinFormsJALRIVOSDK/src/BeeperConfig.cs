@@ -1,7 +1,7 @@
 namespace Honeywell.WinForms.JALRIVO.SDK
 {
     /// <summary>
-    /// Property getters read the current setup from the imager once and then return cached values
+    /// The first getter or setter reads the current setup from the imager; values are then cached
     /// until ReadConfig is called again, as SerialPortConfig does. The mask tells a write which
     /// fields to send.
     /// </summary>
@@ -64,43 +64,43 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         public bool shortBeep
         {
             get { ReadConfigPrivate(SetupType.ST_CURRENT); return m_beeper.m_shortBeep == CBool.True; }
-            set { m_beeper.m_shortBeep = value ? CBool.True : CBool.False; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_beeper.m_shortBeep = value ? CBool.True : CBool.False; }
         }
 
         public bool menuCmdBeep
         {
             get { ReadConfigPrivate(SetupType.ST_CURRENT); return m_beeper.m_menuCmdBeep == CBool.True; }
-            set { m_beeper.m_menuCmdBeep = value ? CBool.True : CBool.False; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_beeper.m_menuCmdBeep = value ? CBool.True : CBool.False; }
         }
 
         public BeeperVolume beepVolume
         {
             get { ReadConfigPrivate(SetupType.ST_CURRENT); return m_beeper.m_beepVolume; }
-            set { m_beeper.m_beepVolume = value; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_beeper.m_beepVolume = value; }
         }
 
         public int beepsOnDecode
         {
             get { ReadConfigPrivate(SetupType.ST_CURRENT); return m_beeper.m_beepsOnDecode; }
-            set { m_beeper.m_beepsOnDecode = value; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_beeper.m_beepsOnDecode = value; }
         }
 
         public int goodReadFreq
         {
             get { ReadConfigPrivate(SetupType.ST_CURRENT); return m_beeper.m_goodReadFreq; }
-            set { m_beeper.m_goodReadFreq = value; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_beeper.m_goodReadFreq = value; }
         }
 
         public int beepsOnError
         {
             get { ReadConfigPrivate(SetupType.ST_CURRENT); return m_beeper.m_beepsOnError; }
-            set { m_beeper.m_beepsOnError = value; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_beeper.m_beepsOnError = value; }
         }
 
         public int errorFreq
         {
             get { ReadConfigPrivate(SetupType.ST_CURRENT); return m_beeper.m_errorFreq; }
-            set { m_beeper.m_errorFreq = value; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_beeper.m_errorFreq = value; }
         }
 
         private void ReadConfigPrivate(SetupType setupType)

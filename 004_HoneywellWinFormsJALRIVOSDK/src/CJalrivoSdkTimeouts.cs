@@ -29,8 +29,8 @@ namespace Honeywell.WinForms.JALRIVO.SDK
 	};
 
     /// <summary>
-    /// Timeouts are read from the SDK once and cached; setters change only the local copy until
-    /// WriteConfig.
+    /// Timeouts are read from the SDK on the first getter or setter and cached; setters change only
+    /// the local copy until WriteConfig.
     /// </summary>
     public class SdkTimeouts
     {
@@ -84,7 +84,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 ReadConfigPrivate();
                 return m_sdkTimeouts.m_connectTimeout;
             }
-            set { m_sdkTimeouts.m_connectTimeout = value; }
+            set { ReadConfigPrivate(); m_sdkTimeouts.m_connectTimeout = value; }
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 ReadConfigPrivate();
                 return m_sdkTimeouts.m_configTimeout; 
             }
-            set { m_sdkTimeouts.m_configTimeout = value; }
+            set { ReadConfigPrivate(); m_sdkTimeouts.m_configTimeout = value; }
         }
 
         private void ReadConfigPrivate()

@@ -69,10 +69,13 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 {
                     byte[] convMsg = StringUtils.StringToByteArray(value);
 
+                    if (convMsg.Length > MAX_START_CHARS)
+                        throw new ImagerException(ImagerResult.RESULT_ERR_PARAMETER, "StartChars Too Long.");
+
                     convMsg.CopyTo(seqCode.m_startChars, 0);
 
-                    // The terminator sits at index convMsg.Length, so a value of more than 32
-                    // bytes runs outside the 33-byte array.
+                    // The terminator sits at index convMsg.Length, at most 32, so it stays inside
+                    // the 33-byte array.
                     seqCode.m_startChars[convMsg.Length] = 0;
                 }
                 else
@@ -115,8 +118,8 @@ namespace Honeywell.WinForms.JALRIVO.SDK
     }
 
     /// <summary>
-    /// Keeps a local list of up to 12 sequence barcodes; changes stay local until WriteSequenceMode
-    /// sends them.
+    /// Keeps a local list of up to 12 sequence barcodes, read from the imager on first use; changes
+    /// stay local until WriteSequenceMode sends them.
     /// </summary>
     public class SequenceMode : ImagerUtils
     {
@@ -168,7 +171,10 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         {
             // Clearing the flag discards local edits on the next read.
             m_bReadConfig = false;
-            ReadSequenceModePrivate(setupType);
+            ImagerResult res = ReadSequenceModePrivate(setupType);
+
+            if (res != ImagerResult.RESULT_SUCCESS)
+                throw new ImagerException(res);
         }
 
         /// <summary>
@@ -213,6 +219,8 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         /// </remarks>
         public void SetSequenceBarcode(SequenceBarcode seqBarcode, int nIndex)
         {
+            ReadSequenceModePrivate(SetupType.ST_CURRENT);
+
             // An index equal to the count fills the next free slot and raises the count, as
             // AddSequenceBarcode does.
             if (nIndex >= 0 && nIndex <= m_seqModeStruct.m_nNumBarcodes && nIndex < MAX_NUM_SEQUENCE_BARCODES)
@@ -231,6 +239,8 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         /// <param name="seqBarcode">SequenceBarcode object containing sequence mode barcode information</param>
         public void AddSequenceBarcode(SequenceBarcode seqBarcode)
         {
+            ReadSequenceModePrivate(SetupType.ST_CURRENT);
+
             // The count goes up after the copy into the old last-plus-one slot; a full list of 12
             // throws.
             if (m_seqModeStruct.m_nNumBarcodes < MAX_NUM_SEQUENCE_BARCODES)
@@ -248,6 +258,8 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         /// <param name="nIndex">Barcode index to remove.</param>
         public void RemoveSequenceBarcode(int nIndex)
         {
+            ReadSequenceModePrivate(SetupType.ST_CURRENT);
+
             if (nIndex >= 0 && nIndex < m_seqModeStruct.m_nNumBarcodes)
             {
                 // Always true once the outer check passed, so the shift runs for every valid
@@ -280,8 +292,11 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         /// </remarks>
         public void InsertSequenceBarcode(SequenceBarcode seqBarcode, int nIndex)
         {
+            ReadSequenceModePrivate(SetupType.ST_CURRENT);
+
             // An index equal to the count is rejected here; AddSequenceBarcode appends to the end.
-            if (nIndex >= 0 && nIndex < m_seqModeStruct.m_nNumBarcodes)
+            // A full list has no slot to move the last entry into.
+            if (nIndex >= 0 && nIndex < m_seqModeStruct.m_nNumBarcodes && m_seqModeStruct.m_nNumBarcodes < MAX_NUM_SEQUENCE_BARCODES)
             {
                 // Entries move up from the end so none is overwritten before it is copied.
                 for (int i = m_seqModeStruct.m_nNumBarcodes; i > nIndex; i--)
@@ -347,7 +362,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 ReadSequenceModePrivate(SetupType.ST_CURRENT);
                 return m_seqModeStruct.m_seqMode;
             }
-            set { m_seqModeStruct.m_seqMode = value; }
+            set { ReadSequenceModePrivate(SetupType.ST_CURRENT); m_seqModeStruct.m_seqMode = value; }
         }
 
         /// <summary>

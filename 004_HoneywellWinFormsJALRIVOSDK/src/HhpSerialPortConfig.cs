@@ -35,8 +35,8 @@ namespace Honeywell.WinForms.JALRIVO.SDK
     }
 
     /// <summary>
-    /// Property getters read the current setup from the imager once and then return cached values
-    /// until ReadConfig is called again.
+    /// The first getter or setter reads the current setup from the imager, so a value set before
+    /// any read is kept; later ones use the cached values until ReadConfig is called again.
     /// </summary>
     public class SerialPortConfig : ImagerUtils
     {
@@ -107,7 +107,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 ReadConfigPrivate(SetupType.ST_CURRENT);
                 return m_serialPort.m_baudRate;
             }
-            set { m_serialPort.m_baudRate = value; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_serialPort.m_baudRate = value; }
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 ReadConfigPrivate(SetupType.ST_CURRENT);
                 return m_serialPort.m_dataBits;
             }
-            set { m_serialPort.m_dataBits = value; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_serialPort.m_dataBits = value; }
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 ReadConfigPrivate(SetupType.ST_CURRENT);
                 return m_serialPort.m_parity;
             }
-            set { m_serialPort.m_parity = value; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_serialPort.m_parity = value; }
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 ReadConfigPrivate(SetupType.ST_CURRENT);
                 return m_serialPort.m_stopBits;
             }
-            set { m_serialPort.m_stopBits = value; }
+            set { ReadConfigPrivate(SetupType.ST_CURRENT); m_serialPort.m_stopBits = value; }
         }
 
         /// <summary>
@@ -166,6 +166,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
             }
             set
             {
+                ReadConfigPrivate(SetupType.ST_CURRENT);
                 m_serialPort.m_autoBaud = value ? CBool.True : CBool.False;
             }
         }

@@ -479,6 +479,11 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 { }
             }
 
+            // While another instance is connected the imager may still post to this window for it,
+            // so the handle is destroyed only once none is; then no late message is handled.
+            if (ImagerSdk.nConnectCount == 0)
+                base.Dispose(disposing);
+
             GC.SuppressFinalize(this);
         }
 
@@ -534,26 +539,30 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                                             throw new ImagerException(ImagerResult.RESULT_ERR_INTERNAL_ERROR, "TimeOut Waiting For bInCall Flag");
                                         }
 
-                                        imgStruct.m_format = ImageData.FileFormat.FF_RAW_GRAY;
-
-                                        ImagerResult res = DecodeDefs.hhpGetAsyncResult(ref evType, ref imgStruct);
-
-                                        // send "transfer complete" if no error
-                                        if (progressEvent != null && res == ImagerResult.RESULT_SUCCESS) {
-                                            // incremental progress
-                                            progressEvent(this, new CTransferProgress(m_nBytesToTransfer, m_nBytesToTransfer));
-                                            m_nBytesToTransfer = 0;
-                                        }
-
-                                        // The image is copied out before the mutex is released, so
-                                        // handlers never see imgStruct while it is being reused.
+                                        ImagerResult res;
                                         ImageData tmpImgData = new ImageData();
-                                        if (res == ImagerResult.RESULT_SUCCESS) {
-                                            tmpImgData.SetFromImageStruct(imgStruct);
-                                        }
+                                        try {
+                                            imgStruct.m_format = ImageData.FileFormat.FF_RAW_GRAY;
 
-                                        // Let go of mutex...
-                                        m_inCallMutex.ReleaseMutex();
+                                            res = DecodeDefs.hhpGetAsyncResult(ref evType, ref imgStruct);
+
+                                            // send "transfer complete" if no error
+                                            if (progressEvent != null && res == ImagerResult.RESULT_SUCCESS) {
+                                                // incremental progress
+                                                progressEvent(this, new CTransferProgress(m_nBytesToTransfer, m_nBytesToTransfer));
+                                                m_nBytesToTransfer = 0;
+                                            }
+
+                                            // The image is copied out before the mutex is released, so
+                                            // handlers never see imgStruct while it is being reused.
+                                            if (res == ImagerResult.RESULT_SUCCESS) {
+                                                tmpImgData.SetFromImageStruct(imgStruct);
+                                            }
+                                        }
+                                        finally {
+                                            // Let go of mutex...
+                                            m_inCallMutex.ReleaseMutex();
+                                        }
 
 
                                         // denote event type

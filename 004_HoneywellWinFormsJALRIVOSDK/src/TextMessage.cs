@@ -20,9 +20,12 @@ namespace Honeywell.WinForms.JALRIVO.SDK
             // Only the first m_length bytes are turned into text, so message and length must be
             // kept consistent by the caller.
             get { return StringUtils.ByteArrayToString(m_textStruct.m_message, m_textStruct.m_length); }
-            // Setting the message does not update length; set length as well or the getter reads
-            // the old count.
-            set { m_textStruct.m_message = StringUtils.StringToByteArray(value); }
+            // Setting the message also sets length to its byte count, so the getter reads the new text.
+            set
+            {
+                m_textStruct.m_message = StringUtils.StringToByteArray(value);
+                m_textStruct.m_length = m_textStruct.m_message.Length;
+            }
         }
 
         /// <summary>
