@@ -40,12 +40,17 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         }
 
         /// <summary>
-        /// The first length bytes as text. Setting it does not change length, as in TextMessage.
+        /// The first length bytes as text. Setting it also sets length, as in TextMessage, so the
+        /// getter reads the new text.
         /// </summary>
         public string message
         {
             get { return StringUtils.ByteArrayToString(m_raw.m_message, m_raw.m_length); }
-            set { StringUtils.StringToFixedArray(value, m_raw.m_message); }
+            set
+            {
+                StringUtils.StringToFixedArray(value, m_raw.m_message);
+                m_raw.m_length = Math.Min(StringUtils.StringToByteArray(value).Length, MAX_MESSAGE_LENGTH);
+            }
         }
 
         /// <summary>
