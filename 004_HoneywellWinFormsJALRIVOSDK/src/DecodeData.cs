@@ -48,8 +48,9 @@ namespace Honeywell.WinForms.JALRIVO.SDK
             get { return StringUtils.ByteArrayToString(m_raw.m_message, m_raw.m_length); }
             set
             {
-                StringUtils.StringToFixedArray(value, m_raw.m_message);
-                m_raw.m_length = Math.Min(StringUtils.StringToByteArray(value).Length, MAX_MESSAGE_LENGTH);
+                byte[] uchMsg = StringUtils.StringToByteArray(value);
+                rawMessage = uchMsg;
+                m_raw.m_length = Math.Min(uchMsg.Length, MAX_MESSAGE_LENGTH);
             }
         }
 
