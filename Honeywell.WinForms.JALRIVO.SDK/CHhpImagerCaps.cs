@@ -22,10 +22,9 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         {
             structSize = Marshal.SizeOf(typeof(ImagerCapsStruct));
 
-            // These are placeholders until the imager is read; they match ImgMax full resolution,
-            // 1280 x 960.
-            m_fullImgWidth = 1280;
-            m_fullImgHeight = 960;
+            // These are placeholders until the imager is read: ImgMax full resolution.
+            m_fullImgWidth = ImgMax.x;
+            m_fullImgHeight = ImgMax.y;
             m_bitsPerPixel = BitsPerPixel.BPP_8;
             m_decoderType = DecoderType.DT_1D_AND_2D_CODES;
             m_imagerType = ImagerHardwareType.HHP_UNKNOWN_IMAGER;

@@ -75,16 +75,16 @@ namespace Honeywell.WinForms.JALRIVO.SDK
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Ansi)]
-    internal struct ImagerEnuerationStruct
+    internal struct ImagerEnumerationStruct
     {
         public int m_nNumImagers;
         /// <summary>
         /// Must hold exactly MAX_NUM_IMAGERS entries to match the native array size.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = ImagerEnumeration.MAX_NUM_IMAGERS)]
         public ImagerDeviceInfoStruct[] m_devInfos;
 
-        public ImagerEnuerationStruct(int n)
+        public ImagerEnumerationStruct(int n)
         {
             m_nNumImagers = 0;
             m_devInfos = new ImagerDeviceInfoStruct[ImagerEnumeration.MAX_NUM_IMAGERS];
@@ -99,7 +99,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
     public class ImagerEnumeration : ImagerUtils
     {
         /// <summary>
-        /// Must stay equal to the SizeConst of m_devInfos.
+        /// The size of the native array; m_devInfos is marshalled with this many entries.
         /// </summary>
         public const int MAX_NUM_IMAGERS = 8;
 
@@ -107,7 +107,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         /// <summary>
         /// Filled by the native enumeration call; only the first m_nNumImagers entries are valid.
         /// </summary>
-        internal ImagerEnuerationStruct m_enumStruct = new ImagerEnuerationStruct(0);
+        internal ImagerEnumerationStruct m_enumStruct = new ImagerEnumerationStruct(0);
 
         public ImagerEnumeration()
         {
@@ -184,7 +184,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
 
         private ImagerResult ReadImagerEnumerationPrivate()
         {
-            ImagerResult res = ImagerResult.RESULT_SUCCESS; ;
+            ImagerResult res = ImagerResult.RESULT_SUCCESS;
             // Unlike the other readers, this does not require a connection, because enumeration
             // works on its own.
             if (m_bReadConfig == false)

@@ -98,10 +98,10 @@ namespace Honeywell.WinForms.JALRIVO.SDK
 
                 if (objVal != null)
                 {
-                    int TestPort = (int)m_defaultReg.ReadValue("Port", ref vType);
+                    int nPort = (int)objVal;
                     // The registry stores the port as 1-based and the enum is 0-based, so 3 maps
-                    // to enum value 2. Zero or a negative value maps to 255.
-                    m_defaultPort = (eCommPort)((TestPort > 0) ? TestPort - 1 : 255);
+                    // to enum value 2. Zero or a negative value maps to LAST_COM_PORT.
+                    m_defaultPort = (nPort > 0) ? (eCommPort)(nPort - 1) : eCommPort.LAST_COM_PORT;
                 }
             }
         }
@@ -113,8 +113,8 @@ namespace Honeywell.WinForms.JALRIVO.SDK
             {
                 // This is the inverse of the read mapping. LAST_COM_PORT is stored as 0, and any
                 // other port is stored as its enum value plus 1.
-                int nPort = (int)((m_defaultPort != eCommPort.LAST_COM_PORT) ?
-                                            (int)m_defaultPort + 1 : 0);
+                int nPort = (m_defaultPort != eCommPort.LAST_COM_PORT) ?
+                                            (int)m_defaultPort + 1 : 0;
 
                 m_defaultReg.WriteValue("Port", nPort, eRegVType.INTEGER_REG_VALUE);
             }

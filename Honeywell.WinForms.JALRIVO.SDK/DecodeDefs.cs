@@ -27,7 +27,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         internal static extern ImagerResult hhpDisconnect();
 
         [DllImport(IMAGER_DLL)]
-        internal static extern ImagerResult jalrivoEnumerateImagers(ref ImagerEnuerationStruct enumStruct);
+        internal static extern ImagerResult jalrivoEnumerateImagers(ref ImagerEnumerationStruct enumStruct);
 
         [DllImport(IMAGER_DLL)]
         internal static extern ImagerResult jalrivoGetSdkTimeouts(ref SdkTimeoutsStruct timeouts);

@@ -17,8 +17,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         public SequenceBarcodeStruct(int n)
         {
             m_symID = SymID.NUM_SYMBOLOGIES;
-            // 9999 is the same value as MATCH_ALL_LENGTH.
-            m_nLength = 9999;
+            m_nLength = SequenceBarcode.MATCH_ALL_LENGTH;
             m_startChars = new byte[33];
         }
     };
@@ -95,7 +94,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         public SequenceMode.BitMask m_mask;
         public SequenceMode.SeqModes m_seqMode;
         public int m_nNumBarcodes;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 12)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = SequenceMode.MAX_NUM_SEQUENCE_BARCODES)]
         public SequenceBarcodeStruct[] m_seqBarcodes;
 
         public SequenceModeStruct(int n)
@@ -138,7 +137,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         }
 
         /// <summary>
-        /// Must stay equal to the SizeConst of m_seqBarcodes.
+        /// The size of the native array; m_seqBarcodes is marshalled with this many entries.
         /// </summary>
         public const int MAX_NUM_SEQUENCE_BARCODES = 12;
 

@@ -84,7 +84,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
 
             // The native block is separate from the managed array; it must be released by the
             // owner of this struct.
-            m_bufferPtr = Alloc.sysLocalAlloc(64u, buff.Length);
+            m_bufferPtr = Alloc.sysLocalAlloc(Alloc.LMEM_ZEROINIT, buff.Length);
             // The zero-filled array is copied into the block so the buffer starts cleared.
             Marshal.Copy(buff, 0, m_bufferPtr, buff.Length);
         }

@@ -189,10 +189,8 @@ namespace Honeywell.WinForms.JALRIVO.SDK
             get {
                 // Rounds half up. For example, 333 of 1000 gives 33.3 plus 0.5, which truncates to
                 // 33, and 995 of 1000 gives 100. A total of 0 or less yields -1.
-                int nPerComplete = (m_nBytesToTransfer > 0) ?
+                return (m_nBytesToTransfer > 0) ?
                     (int)((100.0 * m_nBytesSoFar / m_nBytesToTransfer) + 0.5) : -1;
-
-                return nPerComplete;
             }
         }
 
@@ -355,7 +353,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 bRegistered = true;
             }
             // otherwise check if it exists on another process
-            else if ((int)eRegError == (int)Win32Errors.ERROR_HOTKEY_ALREADY_REGISTERED)
+            else if (eRegError == Win32Errors.ERROR_HOTKEY_ALREADY_REGISTERED)
             {
                 throw new ImagerException(ImagerResult.RESULT_ERR_PARAMETER, "HotKey Already Registered");
             }

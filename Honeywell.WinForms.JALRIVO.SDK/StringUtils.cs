@@ -20,9 +20,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
                 { }
             }
 
-            char[] tempCharArray = new char[nLen];
-            tempCharArray = enc.GetChars(uchStr, 0, nLen);
-            return new string(tempCharArray);
+            return new string(enc.GetChars(uchStr, 0, nLen));
         }
 
         /// <summary>
@@ -31,8 +29,7 @@ namespace Honeywell.WinForms.JALRIVO.SDK
         /// </summary>
         public static byte[] StringToByteArray(string strTmp)
         {
-            System.Text.Encoding encUnicode = System.Text.Encoding.UTF8;
-            return encUnicode.GetBytes(strTmp.ToCharArray());
+            return System.Text.Encoding.UTF8.GetBytes(strTmp.ToCharArray());
         }
 
         /// <summary>
