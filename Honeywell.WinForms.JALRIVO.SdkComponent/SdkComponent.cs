@@ -240,8 +240,8 @@ namespace Honeywell.WinForms.JALRIVO.SdkComponent
                         bHotkeyRegistered = false;
                     }
                     hotKey = value;
-                    // A key of 0 means no hotkey, and nothing is registered for it.
-                    if (hotKey != 0 && !bRunningInTheDesigner)
+                    // TK_NONE means no hotkey, and nothing is registered for it.
+                    if (hotKey != TriggerKeys.TK_NONE && !bRunningInTheDesigner)
                     {
                         // The flag holds whatever the SDK reports. If registration fails, it stays
                         // false, so neither Dispose nor a later change will try to unregister.
@@ -269,7 +269,7 @@ namespace Honeywell.WinForms.JALRIVO.SdkComponent
                     bHotkeyRegistered = false;
                 }
                 hotKeyMod = value;
-                if (hotKey != 0)
+                if (hotKey != TriggerKeys.TK_NONE)
                 {
                     // Reassigning the key runs the HotKey setter, so the key is registered again
                     // with the new modifier. This is the only path that also applies the designer
@@ -289,10 +289,10 @@ namespace Honeywell.WinForms.JALRIVO.SdkComponent
                 {
                     try
                     {
-                        // Setting the key to 0 routes through the setter, which unregisters the
-                        // current key. The setter skips registration for 0, so the key is not
+                        // Setting the key to TK_NONE routes through the setter, which unregisters the
+                        // current key. The setter skips registration for TK_NONE, so the key is not
                         // registered again.
-                        HotKey = 0;
+                        HotKey = TriggerKeys.TK_NONE;
                     }
                     catch (Exception) { }
                 }
