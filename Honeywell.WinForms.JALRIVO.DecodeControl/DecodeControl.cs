@@ -275,13 +275,13 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 imager.CaptureBarcode(barcode,nScanTimeout);
                 bScanActive = false;
             }
-            catch (ImagerException ie2)
+            catch (ImagerException ie)
             {
                 // Cleared before rethrowing, so a failed capture does not block later ones.
                 bScanActive = false;
-                result = ie2.ResultCode;
+                result = ie.ResultCode;
                 if (result != ImagerResult.RESULT_ERR_NO_DECODE)
-                    throw (ie2);
+                    throw (ie);
             }
 
             DisplayBarcodeResult(result,ScanMode.SM_STANDARD_SCAN);
@@ -322,10 +322,10 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                 imager.CaptureIntelligentImage(iqImageSettings,barcode,iqImage,nScanTimeout);
                 bScanActive = false;
             }
-            catch (ImagerException ie3)
+            catch (ImagerException ie)
             {
                 bScanActive = false;
-                result = ie3.ResultCode;
+                result = ie.ResultCode;
                 // NO_DECODE and INTELLIGENT_SCAN_FAILED are reported through events. Every other
                 // code is rethrown.
                 switch (result)
@@ -335,7 +335,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                         break;
                     default:
                     {
-                        throw (ie3);
+                        throw (ie);
                     }
                 }
             }
@@ -629,10 +629,9 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
             {
                 if (msg.Msg == WM_KEYDOWN)
                 {
-                    IntPtr wPm = msg.WParam;
                     // WParam of WM_KEYDOWN is the virtual key code, which is compared against the
                     // TriggerKeys value.
-                    if (nTriggerKey != TriggerKeys.TK_NONE && wPm.ToInt32() == (int)nTriggerKey)
+                    if (nTriggerKey != TriggerKeys.TK_NONE && msg.WParam.ToInt32() == (int)nTriggerKey)
                     {
                         if (!keyDown)
                         {
@@ -723,14 +722,12 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
                     UtilMethods.sysPostMessage(m_pVkDest,WM_CHAR,(IntPtr)strResults[i],(IntPtr)0);
                 if (m_nVkTerm != VirtualKeyTerms.NONE)
                 {
-                    // A terminator whose value equals WM_KEYDOWN (256) is treated as a request for
-                    // a CR LF pair. Every other terminator value is posted as a single character
-                    // code.
-                    if ((int)m_nVkTerm == WM_KEYDOWN)
+                    // CRLF is not a character code but a request for a CR LF pair. Every other
+                    // terminator value is posted as a single character code.
+                    if (m_nVkTerm == VirtualKeyTerms.CRLF)
                     {
-                        String crLf = "\r\n";
-                        UtilMethods.sysPostMessage(m_pVkDest,WM_CHAR,(IntPtr)crLf[0],(IntPtr)0);
-                        UtilMethods.sysPostMessage(m_pVkDest,WM_CHAR,(IntPtr)crLf[1],(IntPtr)0);
+                        UtilMethods.sysPostMessage(m_pVkDest,WM_CHAR,(IntPtr)'\r',(IntPtr)0);
+                        UtilMethods.sysPostMessage(m_pVkDest,WM_CHAR,(IntPtr)'\n',(IntPtr)0);
                     }
                     else
                         UtilMethods.sysPostMessage(m_pVkDest,WM_CHAR,(IntPtr)(int)m_nVkTerm,(IntPtr)0);
