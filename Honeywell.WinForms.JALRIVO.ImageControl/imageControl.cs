@@ -62,7 +62,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 		/// These are the scroll ranges used before any image arrives. InitializeImagePosition
 		/// replaces them with the real image excess.
 		/// </summary>
-		const int	minScrollValue = 0, maxVertScrollValue = 960, maxHorizScrollValue = 1280,
+		const int	minScrollValue = 0, maxVertScrollValue = ImgMax.y, maxHorizScrollValue = ImgMax.x,
 			vThumbSize = 120, hThumbSize = 162;
         Point lastMousePos = new Point(-1, -1);
         Point mousePos = new Point(0, 0);
@@ -250,9 +250,9 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 			textMsg.length = textEvent.Text.length;
 			if (DataEvent != null)
 			{
-				// Text messages always report a result of 0. The text itself is read through
+				// Text messages always report RESULT_SUCCESS. The text itself is read through
 				// TextMsgData.
-				DataEvent(this, new DataEvent(0, EventType.ET_TEXT_MSG));
+				DataEvent(this, new DataEvent(ImagerResult.RESULT_SUCCESS, EventType.ET_TEXT_MSG));
 			}
 		}
 		[Browsable(false)]
@@ -658,14 +658,14 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
                 // This is how many image pixels do not fit above the horizontal bar, and it bounds
                 // both dragging and the scroll range. A 960-high image in a 480-high control with
                 // a 17-pixel bar plus a 1-pixel gap gives 960 - 462 = 498.
-                yImageExcess = (int) imageBox.Image.Height - (Size.Height - hScrollHeight);
+                yImageExcess = imageBox.Image.Height - (Size.Height - hScrollHeight);
 				// An image smaller than the view has nothing to scroll, so the excess is clamped
 				// to 0 rather than going negative.
 				if (yImageExcess < 0)
 				{
 					yImageExcess = 0;
 				}
-				xImageExcess = (int) imageBox.Image.Width - (Size.Width - vScrollWidth);
+				xImageExcess = imageBox.Image.Width - (Size.Width - vScrollWidth);
 				if (xImageExcess < 0)
 				{
 					xImageExcess = 0;
@@ -736,7 +736,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 				// PreProcessMessage only sees keys while this control or a child has focus. The
 				// trigger key therefore works only when focused, and the hotkey path covers the
 				// unfocused case.
-				if (msg.Msg == 0x100) // WM_KEYDOWN
+				if (msg.Msg == WM_KEYDOWN)
 				{
 					if (TriggerKey != TriggerKeys.TK_NONE)
 					{
@@ -770,7 +770,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 						}
 					}
 				}
-				else if (msg.Msg == 0x101) // WM_KEYUP
+				else if (msg.Msg == WM_KEYUP)
 				{
 					int wParam = msg.WParam.ToInt32();
 					// Key-up of either the trigger key or the hotkey re-arms capture. The key-up
@@ -937,7 +937,7 @@ namespace Honeywell.WinForms.JALRIVO.ImageControl
 						this.bHotKeyRegistered = !imager.UnRegisterLocalHotKey(this.nHotKey);
 					}
 					nHotKey = value;
-					// kNONE means no hotkey: the old key is released and nothing new is
+					// TK_NONE means no hotkey: the old key is released and nothing new is
 					// registered.
 					if (this.nHotKey != TriggerKeys.TK_NONE && !bRunningInTheDesigner)
 					{
