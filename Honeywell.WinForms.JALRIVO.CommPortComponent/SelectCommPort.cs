@@ -27,9 +27,9 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
 		private void InitializeComponent()
 		{
             this.CommPortCombo = new System.Windows.Forms.ComboBox();
-            this.ComboBoxLlabel = new System.Windows.Forms.Label();
+            this.ComboBoxLabel = new System.Windows.Forms.Label();
             this.FiltersGroupBox = new System.Windows.Forms.GroupBox();
-            this.BlueToothCheckBox = new System.Windows.Forms.CheckBox();
+            this.HidCheckBox = new System.Windows.Forms.CheckBox();
             this.UsbCheckBox = new System.Windows.Forms.CheckBox();
             this.SerialCheckBox = new System.Windows.Forms.CheckBox();
             this.ApplyButton = new System.Windows.Forms.Button();
@@ -50,20 +50,20 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
             this.CommPortCombo.TabIndex = 0;
             this.CommPortCombo.SelectedIndexChanged += new System.EventHandler(this.OnCommPortSelect);
             // 
-            // ComboBoxLlabel
+            // ComboBoxLabel
             // 
-            this.ComboBoxLlabel.AutoSize = true;
-            this.ComboBoxLlabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.ComboBoxLlabel.Location = new System.Drawing.Point(92, 17);
-            this.ComboBoxLlabel.Name = "ComboBoxLlabel";
-            this.ComboBoxLlabel.Size = new System.Drawing.Size(127, 15);
-            this.ComboBoxLlabel.TabIndex = 1;
-            this.ComboBoxLlabel.Text = "Available Comm Ports";
+            this.ComboBoxLabel.AutoSize = true;
+            this.ComboBoxLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.ComboBoxLabel.Location = new System.Drawing.Point(92, 17);
+            this.ComboBoxLabel.Name = "ComboBoxLabel";
+            this.ComboBoxLabel.Size = new System.Drawing.Size(127, 15);
+            this.ComboBoxLabel.TabIndex = 1;
+            this.ComboBoxLabel.Text = "Available Comm Ports";
             // 
             // FiltersGroupBox
             // 
             this.FiltersGroupBox.BackColor = System.Drawing.Color.Gainsboro;
-            this.FiltersGroupBox.Controls.Add(this.BlueToothCheckBox);
+            this.FiltersGroupBox.Controls.Add(this.HidCheckBox);
             this.FiltersGroupBox.Controls.Add(this.UsbCheckBox);
             this.FiltersGroupBox.Controls.Add(this.SerialCheckBox);
             this.FiltersGroupBox.Location = new System.Drawing.Point(13, 73);
@@ -73,15 +73,15 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
             this.FiltersGroupBox.TabStop = false;
             this.FiltersGroupBox.Text = "Port Type Filters";
             // 
-            // BlueToothCheckBox
+            // HidCheckBox
             // 
-            this.BlueToothCheckBox.AutoSize = true;
-            this.BlueToothCheckBox.Location = new System.Drawing.Point(7, 68);
-            this.BlueToothCheckBox.Name = "BlueToothCheckBox";
-            this.BlueToothCheckBox.Size = new System.Drawing.Size(231, 17);
-            this.BlueToothCheckBox.TabIndex = 2;
-            this.BlueToothCheckBox.Text = "Display USB HID/USB HID Keyboard Ports";
-            this.BlueToothCheckBox.Click += new System.EventHandler(this.OnFiltersChanged);
+            this.HidCheckBox.AutoSize = true;
+            this.HidCheckBox.Location = new System.Drawing.Point(7, 68);
+            this.HidCheckBox.Name = "HidCheckBox";
+            this.HidCheckBox.Size = new System.Drawing.Size(231, 17);
+            this.HidCheckBox.TabIndex = 2;
+            this.HidCheckBox.Text = "Display USB HID/USB HID Keyboard Ports";
+            this.HidCheckBox.Click += new System.EventHandler(this.OnFiltersChanged);
             // 
             // UsbCheckBox
             // 
@@ -146,7 +146,7 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
             this.Controls.Add(this.checkBoxSaveAsDefault);
             this.Controls.Add(this.ApplyButton);
             this.Controls.Add(this.FiltersGroupBox);
-            this.Controls.Add(this.ComboBoxLlabel);
+            this.Controls.Add(this.ComboBoxLabel);
             this.Controls.Add(this.CommPortCombo);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Fixed3D;
             this.MaximizeBox = false;
@@ -167,11 +167,11 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
 		}
 
         private System.Windows.Forms.ComboBox CommPortCombo;
-        private System.Windows.Forms.Label ComboBoxLlabel;
+        private System.Windows.Forms.Label ComboBoxLabel;
         private System.Windows.Forms.GroupBox FiltersGroupBox;
         private System.Windows.Forms.CheckBox SerialCheckBox;
         private System.Windows.Forms.CheckBox UsbCheckBox;
-        private System.Windows.Forms.CheckBox BlueToothCheckBox;
+        private System.Windows.Forms.CheckBox HidCheckBox;
         private System.Windows.Forms.Button ApplyButton;
         private System.Windows.Forms.CheckBox checkBoxSaveAsDefault;
         private System.Windows.Forms.Button buttonReloadPorts;
@@ -182,7 +182,7 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
 
         private CommPorts portCls = new CommPorts();
 
-        eCommPort m_currentPort = (eCommPort)255;
+        eCommPort m_currentPort = eCommPort.LAST_COM_PORT;
 
         string[] m_portTypes = new string[8];
 
@@ -299,11 +299,9 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
 				imagerInfo = new ImagerDeviceInfo();
 
                 m_nNumVisible = 0;
-                bool bName = true;
-
-                SerialCheckBox.Enabled = bName;
-                UsbCheckBox.Enabled = bName;
-                BlueToothCheckBox.Enabled = bName;
+                SerialCheckBox.Enabled = true;
+                UsbCheckBox.Enabled = true;
+                HidCheckBox.Enabled = true;
 
 				for ( pos = 0; pos < m_imgrEnum.NumberOfImagers ; pos++ ) {
                     bDisplay = true;
@@ -334,7 +332,7 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
 
             SerialCheckBox.Checked = ((m_portFilters & SelectCommPortDialog.PortFilters.SerialPorts) > 0);
             UsbCheckBox.Checked = ((m_portFilters & SelectCommPortDialog.PortFilters.USBPorts) > 0);
-            BlueToothCheckBox.Checked = ((m_portFilters & SelectCommPortDialog.PortFilters.HidPorts) > 0);
+            HidCheckBox.Checked = ((m_portFilters & SelectCommPortDialog.PortFilters.HidPorts) > 0);
 
         }
 
@@ -348,13 +346,9 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
 		//*******
         private bool DisplayIndex(ImagerDeviceInfo imgrInfo)
         {
-            bool bRet;
-
-            bRet = ((imgrInfo.Interface == eInterfaceType.SERIAL_PORT)  && ((int)(m_portFilters & SelectCommPortDialog.PortFilters.SerialPorts) > 0)) ||
-                   ((imgrInfo.Interface == eInterfaceType.USB_PORT)    && ((int)(m_portFilters & SelectCommPortDialog.PortFilters.USBPorts) > 0)) ||
-                   ((( imgrInfo.Interface == eInterfaceType.HID_PORT) || ( imgrInfo.Interface == eInterfaceType.HID_KB_PORT) ) && ((int)(m_portFilters & SelectCommPortDialog.PortFilters.HidPorts) > 0));
-
-            return bRet;
+            return ((imgrInfo.Interface == eInterfaceType.SERIAL_PORT)  && ((m_portFilters & SelectCommPortDialog.PortFilters.SerialPorts) > 0)) ||
+                   ((imgrInfo.Interface == eInterfaceType.USB_PORT)    && ((m_portFilters & SelectCommPortDialog.PortFilters.USBPorts) > 0)) ||
+                   ((( imgrInfo.Interface == eInterfaceType.HID_PORT) || ( imgrInfo.Interface == eInterfaceType.HID_KB_PORT) ) && ((m_portFilters & SelectCommPortDialog.PortFilters.HidPorts) > 0));
         }
 
 		#region "  Form access methods  "
@@ -401,7 +395,7 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
         private void OnActivated(object sender, System.EventArgs e)
         {
             if (!m_bListLoaded && AppDomain.CurrentDomain.FriendlyName != "DefaultDomain") {
-                if (AppDomain.CurrentDomain.FriendlyName != "DefaultDomain" && m_currentPort == (eCommPort)255) {
+                if (AppDomain.CurrentDomain.FriendlyName != "DefaultDomain" && m_currentPort == eCommPort.LAST_COM_PORT) {
                     m_currentPort = portCls.DefaultCommPort;
                 }
                 ReadAvailablePorts();
@@ -448,7 +442,7 @@ namespace Honeywell.WinForms.JALRIVO.CommPortComponent
             {
                 m_portFilters |= SelectCommPortDialog.PortFilters.USBPorts;
             }
-            if (BlueToothCheckBox.Checked)
+            if (HidCheckBox.Checked)
             {
                 m_portFilters |= SelectCommPortDialog.PortFilters.HidPorts;
             }

@@ -101,7 +101,7 @@ namespace Honeywell.WinForms.JALRIVO.Tests
                 Show(dlg, form =>
                 {
                     CheckBox serial = Find<CheckBox>(form, "SerialCheckBox");
-                    CheckBox hid = Find<CheckBox>(form, "BlueToothCheckBox");
+                    CheckBox hid = Find<CheckBox>(form, "HidCheckBox");
                     Assert.Equal(new[] { false, true, false }, new[] { serial.Checked, Find<CheckBox>(form, "UsbCheckBox").Checked, hid.Checked });
                     Assert.Equal(new[] { "COM5: - USB_PORT - Second Imager" }, Items(form));
                     Click(serial);
