@@ -350,11 +350,11 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
         FlagsRange.SymbolMinMax( m_symId, ref nMin, ref nMax );
         // The outer limits come from the symbology's allowed length range. Each box's inner limit
         // is the other box's stored value, so the minimum can never be set above the maximum.
-        MaxRangeUpDown.Maximum = (decimal)nMax;
+        MaxRangeUpDown.Maximum = nMax;
         MaxRangeUpDown.Minimum = m_flagsRange.minLength;
         MaxRangeUpDown.Value = m_flagsRange.maxLength;
         MinRangeUpDown.Maximum = m_flagsRange.maxLength;
-        MinRangeUpDown.Minimum = (decimal)nMin;
+        MinRangeUpDown.Minimum = nMin;
         MinRangeUpDown.Value = m_flagsRange.minLength;
       } // has range
       else if (m_flagsOnly != null)
@@ -372,7 +372,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
       SymFlags eFlags = (m_flagsRange != null) ? m_flagsRange.flags : m_flagsOnly.flags;
       for (int nFlag = 0; nFlag < 8; nFlag++)
       {
-        m_checkBoxes[nFlag].CheckState = (((int)eFlags & (int)m_checkFlags[nFlag]) > 0) ? CheckState.Checked : CheckState.Unchecked;
+        m_checkBoxes[nFlag].CheckState = ((eFlags & m_checkFlags[nFlag]) > 0) ? CheckState.Checked : CheckState.Unchecked;
       } // for each box
 
       if (m_flagsRange != null)
@@ -501,7 +501,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
       // Only the fields that differ from the stored configuration are marked in the mask, so
       // WriteConfig sends just those fields. As in ItemsChanged, only the flags this symbol can
       // change are compared and replaced; its read-only bits are written back as they were.
-      SymBitMask   maskset = 0;
+      SymBitMask   maskset = SymBitMask.SYM_BITMASK_NONE;
       if ((symCurrFlags & symAllFlags) != (symPrevFlags & symAllFlags))
       {
         maskset |= SymBitMask.SYM_BITMASK_FLAGS;
@@ -520,7 +520,7 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
           m_flagsRange.maxLength = (int)MaxRangeUpDown.Value;
         }
       }
-      if (maskset != 0)
+      if (maskset != SymBitMask.SYM_BITMASK_NONE)
       {
         Boolean bSuccess = true;
         Cursor.Current = Cursors.WaitCursor;

@@ -161,17 +161,14 @@ namespace Honeywell.WinForms.JALRIVO.SymbologyComponent
 
 		private bool ItemsChanged()
 		{
-			bool bChanged;
-			// The expression is true when any field differs from the last values read from or
-			// written to the device; a mode of OFF with no radio checked compares equal, because
+			// True when any field differs from the last values read from or written to the
+			// device; a mode of OFF with no radio checked compares equal, because
 			// OcrModeFromButtons falls back to OFF.
-			bChanged = (symOCR.ocrMode == OcrModeFromButtons() &&
+			return !(symOCR.ocrMode == OcrModeFromButtons() &&
 						TemplateBox.Text == symOCR.template &&
 						GroupGBox.Text == symOCR.groupG &&
 						GroupHBox.Text == symOCR.groupH &&
-						CheckCharBox.Text == symOCR.checkChar) ? false : true;
-
-			return bChanged;
+						CheckCharBox.Text == symOCR.checkChar);
 		}
 		
 		private void UpdateApplyButtonState()
