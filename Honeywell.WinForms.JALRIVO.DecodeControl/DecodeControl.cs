@@ -309,7 +309,7 @@ namespace Honeywell.WinForms.JALRIVO.DecodeControl
 
         /// <summary>
         /// Raises DataEvent twice: first for the barcode part, then for the image. Listeners see
-        /// INTELLIGENT_IMAGE_BARCODE before INTELLIGENT_IMAGE, even when the result is a failure.
+        /// ET_IQ_BARCODE before ET_IQ_IMAGE, even when the result is a failure.
         /// </summary>
         public void CaptureIntelligentImage()
         {
